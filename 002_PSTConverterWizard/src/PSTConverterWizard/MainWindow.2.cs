@@ -1,0 +1,613 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Aspose.Email.Storage.Pst;
+using System.Diagnostics;
+using Redemption;
+using System.IO;
+using System.Reflection;
+namespace PSTConverterWizard
+{
+    public partial class MainWindow : Form
+    {
+        private const int FFILE_SIZE_LIMIT = 0;
+        private const int FFILE_SIZE_LIMIT1 = 1;
+        private const int FFILE_SIZE_LIMIT2 = 2;
+        /// <summary>
+        /// Starts a new numbered output file once the current one passes the chosen size limit. It
+        /// then rebuilds the path of the folder being copied inside the new file, so that writing
+        /// carries on at the same place in the tree. folderInfo_Write or RdoFolder is replaced by
+        /// ref with the folder at the end of that path. Every failure is swallowed, and the caller
+        /// keeps whatever folder was last assigned.
+        /// </summary>
+        public void CheckPstSize(ref Aspose.Email.Storage.Pst.FolderInfo folderInfo_Write, string strTreePath, string strCurrentFolder, Aspose.Email.Storage.Pst.FolderInfo folderInfo, ref RDOFolder RdoFolder, RDOSession RdoSession)
+        {
+            try
+            {
+                long fileSize = new FileInfo(c25b78563dd5679116223a26f352f554d).Length;
+                // The default of 2147483648 bytes (2 GiB) stays in force when the selector value
+                // matches none of the cases below.
+                long fLimitSize = 2147483648;
+
+
+                switch (cf5e4efe3b5acbb40e2b3a27ecc197450)
+                {
+                    case FFILE_SIZE_LIMIT:
+                        {
+                            // 2147483648 bytes = 2 GiB.
+                            fLimitSize = 2147483648;
+                            break;
+                        }
+                    case FFILE_SIZE_LIMIT1:
+                        {
+                            // 5368709120 bytes = 5 GiB.
+                            fLimitSize = 5368709120;
+                            break;
+                        }
+                    case FFILE_SIZE_LIMIT2:
+                        {
+                            // 10737418240 bytes = 10 GiB.
+                            fLimitSize = 10737418240;
+                            break;
+                        }
+                }
+
+                // The limit is compared with the current size of the output file on disk. Only
+                // once that file has passed the limit does the rest of this method run, so each
+                // numbered file may end slightly above the limit.
+                if (fileSize > fLimitSize)
+                {
+                    c6fe4b081447d0b2f4169305733a08617 = true;
+                    // This counter gives the numeric suffix for both the file name and the display
+                    // name. It only ever grows, so each split gets a higher number.
+                    c5ecd72818bd7a912261328f53549f7d3++;
+
+                    RDOPstStore rdoNewPstStore = null;
+
+                    if (c5d9bde9fcf996b0109664e4690655938.Checked)
+                    {
+                        try
+                        {
+                            string strNewPst = c22e332353470531a49ea8c2e4ddeb301;
+                            // This drops the last four characters, assumed to be ".pst", and
+                            // appends the counter. For example, "D:\out\mail.pst" with the counter
+                            // at 2 becomes "D:\out\mail_2.pst". The path is built from the base
+                            // name each time, not from the previous split file, so suffixes do not
+                            // pile up.
+                            strNewPst = strNewPst.Remove(strNewPst.Length - 4, 4);
+                            strNewPst = strNewPst + "_" + c5ecd72818bd7a912261328f53549f7d3.ToString() + ".pst";
+                            // From here on, the size check measures the new file instead of the
+                            // full one.
+                            c25b78563dd5679116223a26f352f554d = strNewPst;
+                            string strFolder = string.Empty;
+                            int lastIndex_FileName1 = c08df7eed6b75fdeb679db63d1f8e15f5.LastIndexOf('\\');
+                            if (lastIndex_FileName1 != -1)
+                            {
+                                strFolder = c08df7eed6b75fdeb679db63d1f8e15f5.Substring(lastIndex_FileName1 + 1);
+                                // The source file name without its folder and its four-character
+                                // extension becomes the top folder in the new file. This matches
+                                // the layout of the first output file.
+                                strFolder = strFolder.Substring(0, strFolder.Length - 4);
+                            }
+                            string destinationPSTPath_Write = cfcac272f144f728099d4112676b047f4 + "_" + c5ecd72818bd7a912261328f53549f7d3.ToString();
+                            cf11226092182f52ad91b0d1f7943e17a = destinationPSTPath_Write;
+
+                            // The new file's display name has the same "_N" suffix as its file
+                            // name. GetFolderFromPath then finds the file's root through "\\" plus
+                            // that display name.
+                            rdoNewPstStore = RdoSession.Stores.AddPSTStore(strNewPst, 1, destinationPSTPath_Write); //Adding PST file to store
+
+                            string strPath = "\\\\" + destinationPSTPath_Write;
+                            RdoFolder = RdoSession.GetFolderFromPath(strPath);
+
+                            //Create subfolder with new PST
+                            try
+                            {
+                                c9e1021512a93bdda23fe77858161ff08 = strFolder;
+                                RdoFolder = RdoFolder.Folders.Add(strFolder);
+                                cfdf59452cc5c7a636204b2f2a14f7cb9 = RdoFolder;
+                            }
+                            catch
+                            {
+                            }
+                            try
+                            {
+                                // strCurrentFolder is a backslash-separated folder path. It is
+                                // walked one segment at a time, and each step creates (or finds)
+                                // one level under the previous folder.
+                                string remainingPath = strCurrentFolder;
+                                int lastIndex_Folder = 1;
+
+                                while (lastIndex_Folder != -1)
+                                {
+                                    lastIndex_Folder = remainingPath.IndexOf('\\');
+
+                                    if (lastIndex_Folder != -1)
+                                    {
+                                        string contentFolder = remainingPath.Substring(0, lastIndex_Folder);
+                                        // Any text from a '!' onward is cut off the segment, so
+                                        // only the plain folder name is used.
+                                        int markIndex = contentFolder.IndexOf('!', 0);
+
+                                        if (markIndex != -1)
+                                        {
+                                            contentFolder = contentFolder.Remove(markIndex, contentFolder.Length - markIndex);
+                                        }
+                                        try
+                                        {
+                                            // A name ending in a well-known folder name creates a
+                                            // folder of the matching default type. That way items
+                                            // such as notes, tasks or contacts go into a folder of
+                                            // the right kind. The comparison is case-insensitive
+                                            // and matches on the end of the name.
+                                            if (contentFolder.ToLower().EndsWith("notes"))
+                                                RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderNotes);
+                                            else if (contentFolder.ToLower().EndsWith("tasks"))
+                                                RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderTasks);
+                                            else if (contentFolder.ToLower().EndsWith("inbox"))
+                                                RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderInbox);
+                                            else if (contentFolder.ToLower().EndsWith("deleted items"))
+                                                RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderDeletedItems);
+                                            else if ((contentFolder.ToLower().EndsWith("drafts")))
+                                                RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderDrafts);
+                                            else if (contentFolder.ToLower().EndsWith("sent items") || contentFolder.ToLower().EndsWith("sent mail"))
+                                                RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderSentMail);
+                                            else if (contentFolder.ToLower().EndsWith("unsent items"))
+                                                RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderOutbox);
+                                            else if (contentFolder.ToLower().EndsWith("calendar logging_ids"))
+                                                RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderCalendar);
+                                            else if (contentFolder.ToLower().EndsWith("contacts"))
+                                                RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderContacts);
+                                            else
+                                                RdoFolder = RdoFolder.Folders.Add(contentFolder);
+                                        }
+                                        catch
+                                        {
+                                            // Folders.Add throws when it cannot add the folder,
+                                            // for example when it already exists. The folder is
+                                            // then looked up by its full path, which this method
+                                            // builds up alongside.
+                                            strPath = strPath + "\\" + contentFolder;
+                                            RdoFolder = RdoSession.GetFolderFromPath(strPath);
+                                        }
+
+                                        // This removes the segment just handled and its backslash,
+                                        // so the next IndexOf finds the following level.
+                                        remainingPath = remainingPath.Remove(0, lastIndex_Folder + 1);
+                                    }
+                                    else
+                                    {
+                                        // The last segment (no backslash left) ends the loop. Here
+                                        // the folder type also falls back to the source folder's
+                                        // ContainerClass for calendars and contacts.
+                                        int markIndex = remainingPath.IndexOf('!', 0);
+
+                                        if (markIndex != -1)
+                                        {
+                                            remainingPath = remainingPath.Remove(markIndex, remainingPath.Length - markIndex);
+                                        }
+                                        string contentFolder = remainingPath;
+                                        try
+                                        {
+                                            if (contentFolder.ToLower().EndsWith("notes"))
+                                                RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderNotes);
+                                            else if (contentFolder.ToLower().EndsWith("tasks"))
+                                                RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderTasks);
+                                            else if (contentFolder.ToLower().EndsWith("inbox"))
+                                                RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderInbox);
+                                            else if (contentFolder.ToLower().EndsWith("deleted items"))
+                                                RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderDeletedItems);
+                                            else if ((contentFolder.ToLower().EndsWith("drafts")))
+                                                RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderDrafts);
+                                            else if (contentFolder.ToLower().EndsWith("sent items") || contentFolder.ToLower().EndsWith("sent mail"))
+                                                RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderSentMail);
+                                            else if (contentFolder.ToLower().EndsWith("unsent items"))
+                                                RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderOutbox);
+                                            else if (folderInfo.ContainerClass == "IPF.Appointment")
+                                                RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderCalendar);
+                                            else if (folderInfo.ContainerClass.IndexOf("IPF.Contact", 0) == 0)
+                                                RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderContacts);
+                                            else
+                                                RdoFolder = RdoFolder.Folders.Add(remainingPath);
+                                        }
+                                        catch
+                                        {
+                                            strPath = strPath + "\\" + remainingPath;
+                                            RdoFolder = RdoSession.GetFolderFromPath(strPath);
+                                        }
+                                    }
+                                }
+
+
+                            }
+                            catch
+                            {
+
+                            }
+                        }
+                        catch
+                        {
+                        }
+                    }
+                    else
+                    {
+                        // The previous output file is closed before a new one is created and
+                        // assigned to the same field.
+                        cf43b68d2a10326f9a1d183d27e9dc744.Dispose();
+                        string strNewPst = c22e332353470531a49ea8c2e4ddeb301;
+                        strNewPst = strNewPst.Remove(strNewPst.Length - 4, 4);
+                        strNewPst = strNewPst + "_" + c5ecd72818bd7a912261328f53549f7d3.ToString() + ".pst";
+                        c25b78563dd5679116223a26f352f554d = strNewPst;
+                        cf43b68d2a10326f9a1d183d27e9dc744 = PersonalStorage.Create(strNewPst, FileFormatVersion.Unicode);
+                        string strPath = cfcac272f144f728099d4112676b047f4 + "_" + c5ecd72818bd7a912261328f53549f7d3.ToString();
+                        // The display name gets the same "_N" suffix as in the other back-end.
+                        cf43b68d2a10326f9a1d183d27e9dc744.Store.ChangeDisplayName(strPath);
+                        string strFolder = string.Empty;
+                        int lastIndex_FileName1 = c08df7eed6b75fdeb679db63d1f8e15f5.LastIndexOf('\\');
+                        if (lastIndex_FileName1 != -1)
+                        {
+                            strFolder = c08df7eed6b75fdeb679db63d1f8e15f5.Substring(lastIndex_FileName1 + 1);
+                            strFolder = strFolder.Substring(0, strFolder.Length - 4);
+                        }
+                        try
+                        {
+                            // If this add fails, folderInfo_Write keeps the folder that was passed
+                            // in, and the path below is rebuilt from there.
+                            folderInfo_Write = (cf43b68d2a10326f9a1d183d27e9dc744.RootFolder.AddSubFolder(strFolder));
+                            cffc77f8c02d6a943f267f8f7b36a1ee7 = folderInfo_Write;
+                        }
+                        catch
+                        {
+
+                        }
+                        try
+                        {
+                            string remainingPath = strCurrentFolder;
+                            int lastIndex_Folder = 1;
+
+                            while (lastIndex_Folder != -1)
+                            {
+                                lastIndex_Folder = remainingPath.IndexOf('\\');
+                                FolderInfo SourceFolder = null;
+
+                                if (lastIndex_Folder != -1)
+                                {
+                                    string contentFolder = remainingPath.Substring(0, lastIndex_Folder);
+
+                                    // An existing subfolder is reused rather than added again, so
+                                    // rebuilding the same path more than once creates no
+                                    // duplicates.
+                                    SourceFolder = folderInfo_Write.GetSubFolder(contentFolder);
+
+                                    if (SourceFolder == null)
+                                    {
+                                        folderInfo_Write = folderInfo_Write.AddSubFolder(contentFolder);
+
+                                    }
+                                    else
+                                    {
+                                        folderInfo_Write = SourceFolder;
+                                    }
+
+                                    remainingPath = remainingPath.Remove(0, lastIndex_Folder + 1);
+                                }
+                                else
+                                {
+                                    SourceFolder = folderInfo_Write.GetSubFolder(remainingPath);
+
+                                    if (SourceFolder == null)
+                                    {
+                                        // The folder class is set only when a folder is created. A
+                                        // reused folder keeps its own class.
+                                        if (folderInfo.ContainerClass.IndexOf("IPF.Contact", 0) == 0)
+                                            folderInfo_Write = folderInfo_Write.AddSubFolder(remainingPath, "IPF.Contact");
+                                        else if (folderInfo.ContainerClass == "IPF.Appointment")
+                                            folderInfo_Write = folderInfo_Write.AddSubFolder(remainingPath, "IPF.Appointment");
+                                        else
+                                            folderInfo_Write = folderInfo_Write.AddSubFolder(remainingPath);
+                                    }
+                                    else
+                                    {
+                                        folderInfo_Write = SourceFolder;
+                                    }
+                                }
+
+                            }
+
+
+
+                        }
+                        catch
+                        {
+
+                        }
+                    }
+                }
+
+
+
+            }
+            catch
+            {
+
+            }
+        }
+        /// <summary>
+        /// Converts every file in srcMboxFiles. The output goes either into one shared output file,
+        /// with a top folder per source, or into one output file per source, depending on the
+        /// checkbox. Writing goes through either Redemption or Aspose.Email. Each source file is
+        /// handled in its own try, so one failing file does not stop the rest.
+        /// </summary>
+        private void ConvertMBoxFilesLaptop()
+        {
+            try
+            {
+                RDOSession rdoSession = null;
+
+                if (c5d9bde9fcf996b0109664e4690655938.Checked)
+                {
+                    PrepareRedemptionSession();
+                    // Per-run state is cleared because this method calls itself again after a
+                    // cancelled run.
+                    c9e1021512a93bdda23fe77858161ff08 = string.Empty;
+                    cf11226092182f52ad91b0d1f7943e17a = string.Empty;
+                    try
+                    {
+                        rdoSession = (RDOSession)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00000000-0000-0000-0000-000000000000")));
+                        rdoSession.Logon(Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value);
+                    }
+                    catch
+                    {
+                        MessageBox.Show("Unable to log on to the Redemption session.");
+                        return;
+                    }
+                }
+
+                RDOPstStore rdoPstStore = null;
+                RDOFolder rdoFolder = null;
+                RDOFolder rdoRootFolder = null;
+
+                // In single-output mode, the output store is opened once here, before the loop. In
+                // per-source mode, it is opened inside the loop.
+                if (!c1b113180eae16dab2d55c4a0698637e3.Checked)
+                {
+                    if (c5d9bde9fcf996b0109664e4690655938.Checked)
+                    {
+                        try
+                        {
+                            c22e332353470531a49ea8c2e4ddeb301 = c2f231968649a9adc3735f3fa53e7ceee.Text;
+                            c25b78563dd5679116223a26f352f554d = c22e332353470531a49ea8c2e4ddeb301;
+                            cfcac272f144f728099d4112676b047f4 = cf7d03fcf624241a2beed5d7af3297972.FileName;
+                            cf11226092182f52ad91b0d1f7943e17a = cf7d03fcf624241a2beed5d7af3297972.FileName;
+                            rdoPstStore = rdoSession.Stores.AddPSTStore(c2f231968649a9adc3735f3fa53e7ceee.Text.Trim(), 1, cf7d03fcf624241a2beed5d7af3297972.FileName); //Adding PST file to store
+                            string strPath = "\\\\" + cf7d03fcf624241a2beed5d7af3297972.FileName;
+                            rdoFolder = rdoSession.GetFolderFromPath(strPath);
+                            // The root is kept so that each source file's top folder is added
+                            // under the store root, not under the previous source's folder.
+                            rdoRootFolder = rdoFolder;
+                        }
+                        catch
+                        {
+                        }
+                    }
+                    else
+                    {
+                        c22e332353470531a49ea8c2e4ddeb301 = c2f231968649a9adc3735f3fa53e7ceee.Text;
+                        c25b78563dd5679116223a26f352f554d = c22e332353470531a49ea8c2e4ddeb301;
+                        cfcac272f144f728099d4112676b047f4 = cf7d03fcf624241a2beed5d7af3297972.FileName;
+                        cf43b68d2a10326f9a1d183d27e9dc744 = PersonalStorage.Create(c2f231968649a9adc3735f3fa53e7ceee.Text.Trim(), FileFormatVersion.Unicode);
+                        cf43b68d2a10326f9a1d183d27e9dc744.Store.ChangeDisplayName(cfcac272f144f728099d4112676b047f4);
+                    }
+                }
+
+                for (int index = 0; index < srcMboxFiles.Count; index++)
+                {
+                    try
+                    {
+                        // This flag ends the loop before the next source file starts.
+                        if (c581cddba3943312733e6958d7d05eb7d)
+                            break;
+
+                        PersonalStorage sourceStorage = null;
+                        string strFolder = string.Empty;
+                        int lastIndex_SourceFile = srcMboxFiles[index].ToString().LastIndexOf('\\');
+                        if (lastIndex_SourceFile != -1)
+                        {
+                            strFolder = srcMboxFiles[index].ToString().Substring(lastIndex_SourceFile + 1);
+                            // The source file name minus its folder and its last four characters
+                            // names the top folder or the file suffix. For example,
+                            // "C:\in\arch.pst" gives "arch".
+                            strFolder = strFolder.Substring(0, strFolder.Length - 4);
+                        }
+                        FolderInfo folderInfo_Write = null;
+
+                        if (c1b113180eae16dab2d55c4a0698637e3.Checked)
+                        {
+                            if (c5d9bde9fcf996b0109664e4690655938.Checked)
+                            {
+                                string strNewPst = c2f231968649a9adc3735f3fa53e7ceee.Text.Substring(0, c2f231968649a9adc3735f3fa53e7ceee.Text.Length - 4);
+                                strNewPst = strNewPst + "_" + strFolder + ".pst";
+                                // When the per-source output name is taken, a counter is appended
+                                // until a free name is found, trying at most 100 times. strFolder
+                                // is extended on each attempt, and the same suffix then goes into
+                                // the display name.
+                                if (File.Exists(strNewPst))
+                                {
+                                    for (int count = 0; count < 100; count++)
+                                    {
+                                        strNewPst = c2f231968649a9adc3735f3fa53e7ceee.Text.Substring(0, c2f231968649a9adc3735f3fa53e7ceee.Text.Length - 4);
+                                        strFolder = strFolder + "_" + count.ToString();
+                                        strNewPst = strNewPst + "_" + strFolder + ".pst";
+                                        if (!File.Exists(strNewPst))
+                                            break;
+                                    }
+                                }
+                                string strDisplayName = cf7d03fcf624241a2beed5d7af3297972.FileName + "_" + strFolder;
+                                c22e332353470531a49ea8c2e4ddeb301 = strNewPst;
+                                c25b78563dd5679116223a26f352f554d = c22e332353470531a49ea8c2e4ddeb301;
+                                cfcac272f144f728099d4112676b047f4 = strDisplayName;
+                                cf11226092182f52ad91b0d1f7943e17a = strDisplayName;
+                                rdoPstStore = rdoSession.Stores.AddPSTStore(strNewPst, 1, strDisplayName); //Adding PST file to store
+                                string strPath = "\\\\" + strDisplayName;
+                                rdoFolder = rdoSession.GetFolderFromPath(strPath);
+                            }
+                            else
+                            {
+                                // Each per-source output file closes the previous one first, so
+                                // only one file is ever open through this field.
+                                if (cf43b68d2a10326f9a1d183d27e9dc744 != null)
+                                    cf43b68d2a10326f9a1d183d27e9dc744.Dispose();
+                                string strNewPst = c2f231968649a9adc3735f3fa53e7ceee.Text.Substring(0, c2f231968649a9adc3735f3fa53e7ceee.Text.Length - 4);
+                                strNewPst = strNewPst + "_" + strFolder + ".pst";
+                                if (File.Exists(strNewPst))
+                                {
+                                    for (int count = 0; count < 100; count++)
+                                    {
+                                        strNewPst = c2f231968649a9adc3735f3fa53e7ceee.Text.Substring(0, c2f231968649a9adc3735f3fa53e7ceee.Text.Length - 4);
+                                        strFolder = strFolder + "_" + count.ToString();
+                                        strNewPst = strNewPst + "_" + strFolder + ".pst";
+                                        if (!File.Exists(strNewPst))
+                                            break;
+                                    }
+                                }
+                                string strDisplayName = cf7d03fcf624241a2beed5d7af3297972.FileName + "_" + strFolder;
+                                c22e332353470531a49ea8c2e4ddeb301 = strNewPst;
+                                c25b78563dd5679116223a26f352f554d = c22e332353470531a49ea8c2e4ddeb301;
+                                cfcac272f144f728099d4112676b047f4 = strDisplayName;
+                                cf43b68d2a10326f9a1d183d27e9dc744 = PersonalStorage.Create(strNewPst.Trim(), FileFormatVersion.Unicode);
+                                cf43b68d2a10326f9a1d183d27e9dc744.Store.ChangeDisplayName(strDisplayName);
+                                folderInfo_Write = cf43b68d2a10326f9a1d183d27e9dc744.RootFolder;
+                            }
+                        }
+                        else
+                        {
+                            if (c5d9bde9fcf996b0109664e4690655938.Checked)
+                            {
+                                rdoFolder = rdoRootFolder;
+                                try
+                                {
+                                    c9e1021512a93bdda23fe77858161ff08 = strFolder;
+                                    rdoFolder = rdoFolder.Folders.Add(strFolder);
+                                }
+                                catch
+                                {
+                                    // A second top folder with the same name causes an error on
+                                    // add. The source index is then appended, for example
+                                    // "arch_3". This retry is not itself guarded, so a failure
+                                    // here drops the whole source file.
+                                    strFolder = strFolder + "_" + index.ToString();
+                                    c9e1021512a93bdda23fe77858161ff08 = strFolder;
+                                    rdoFolder = rdoFolder.Folders.Add(strFolder);
+                                }
+                            }
+                            else
+                            {
+                                try
+                                {
+                                    folderInfo_Write = cf43b68d2a10326f9a1d183d27e9dc744.RootFolder.AddSubFolder(strFolder);
+                                }
+                                catch
+                                {
+                                    strFolder = strFolder + "_" + index.ToString();
+                                    folderInfo_Write = cf43b68d2a10326f9a1d183d27e9dc744.RootFolder.AddSubFolder(strFolder);
+                                }
+                            }
+                        }
+
+                        // The current source path is kept for CheckPstSize, which needs it to name
+                        // the top folder in a split file.
+                        c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[index].ToString();
+                        sourceStorage = PersonalStorage.FromFile(srcMboxFiles[index].ToString());
+                        ReadFolderStructure(0, sourceStorage.RootFolder, sourceStorage, folderInfo_Write, "", srcMboxFiles[index].ToString(), "", null, null, rdoFolder, rdoSession, null);
+                        // The source file is released before the next one opens. This is skipped
+                        // if ReadFolderStructure throws.
+                        sourceStorage.Dispose();
+                        if (rdoFolder != null)
+                            rdoFolder = null;
+
+                        // This flag ends the loop, and the cleanup below deletes the output file
+                        // and restarts the whole conversion.
+                        if (c56ff0f49b96cdb953b24dcc59ca3f76b)
+                            break;
+                    }
+                    catch
+                    {
+                    }
+                }
+
+                // This closes the last Aspose output file, both in single-output mode and after
+                // the final per-source file.
+                if (cf43b68d2a10326f9a1d183d27e9dc744 != null)
+                    cf43b68d2a10326f9a1d183d27e9dc744.Dispose();
+
+                if (!c56ff0f49b96cdb953b24dcc59ca3f76b)
+                {
+                    string messageText = string.Empty;
+                    if (c581cddba3943312733e6958d7d05eb7d)
+                        messageText = "Folder structure not retained with Redemption.";
+                    else
+                        messageText = "Folder structure retained with Redemption.";
+                    string openAfterMigration = c2f231968649a9adc3735f3fa53e7ceee.Text.Trim();
+                    // In per-source or split modes, the file reported is the first numbered one:
+                    // the last four characters are replaced by "_1.pst".
+                    if (c1b113180eae16dab2d55c4a0698637e3.Checked || c9a4e3e0583d06d0cb06942e95b704f12.Checked)
+                    {
+                        openAfterMigration = openAfterMigration.Substring(0, openAfterMigration.Length - 4);
+                        openAfterMigration += "_1.pst";
+                    }
+                    messageText += "Migration complete. " + openAfterMigration;
+                    string PSTPath = string.Empty;
+                    int lastIndex_FileName = c2f231968649a9adc3735f3fa53e7ceee.Text.LastIndexOf('\\');
+                    if (lastIndex_FileName != -1)
+                    {
+                        PSTPath = c2f231968649a9adc3735f3fa53e7ceee.Text.Substring(0);
+                        // This keeps the folder part of the output path, including its trailing
+                        // backslash, so that Explorer can open it.
+                        PSTPath = PSTPath.Remove(lastIndex_FileName + 1);
+                    }
+                    ResetControls();
+                    // Log off only after all writing is done.
+                    if (c5d9bde9fcf996b0109664e4690655938.Checked && rdoSession != null)
+                    {
+                        rdoSession.Logoff();
+                        rdoSession = null;
+                    }
+                    MainWindow.TopMostMessageBox.Show(messageText, c1901dd56cdbea5274fa48bf2a7f57eeb);
+                    if (c2108f4bd3b70abe5c7a26c262d24351c)
+                    {
+                        messageText = "Some items could not be converted.";
+                        MainWindow.TopMostMessageBox.Show(messageText, c1901dd56cdbea5274fa48bf2a7f57eeb);
+                    }
+                    // Explorer opens the folder only when the output path contained a backslash
+                    // and that folder exists.
+                    if (Directory.Exists(PSTPath))
+                    {
+                        Process.Start("explorer.exe", PSTPath);
+                    }
+                }
+                else
+                {
+                    try
+                    {
+                        // The restart flag is cleared first. Otherwise the recursive call would
+                        // find it still set and loop again.
+                        c56ff0f49b96cdb953b24dcc59ca3f76b = false;
+                        c71c8ea0c93e6e43edfc2900a55b39d3c = true;
+                        // The partial output is deleted before converting again from the start.
+                        // Only the path held in this field is removed.
+                        File.Delete(c22e332353470531a49ea8c2e4ddeb301);
+                        ConvertMBoxFilesLaptop();
+                    }
+                    catch
+                    {
+                    }
+                }
+            }
+            catch (System.Exception Exe)
+            {
+                MessageBox.Show(Exe.Message);
+                ResetControls();
+            }
+        }
+    }
+}

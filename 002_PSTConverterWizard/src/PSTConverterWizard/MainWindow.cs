@@ -1,0 +1,438 @@
+using System;
+using System.IO;
+using System.Diagnostics;
+using System.Windows.Forms;
+using Aspose.Email.Storage.Pst;
+namespace PSTConverterWizard
+{
+	public partial class MainWindow : System.Windows.Forms.Form
+	{
+        private void formStartImap()
+		{
+			try
+			{
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        if (cc17ca872ae6accbe51941a2160b82d18.Checked)
+                        {
+                            Chilkat.Imap imap;
+                            MessageBoxButtons buttons;
+                            try
+                            {
+                                imap = new Chilkat.Imap();
+                                bool success;
+                                success = imap.UnlockComponent("CHILKAT_UNLOCK_CODE");
+
+                                if (success != true)
+                                {
+                                    buttons = System.Windows.Forms.MessageBoxButtons.OK;
+                                    DialogResult result;
+                                    result = MessageBox.Show("Incorrect License" + Environment.NewLine + "Contact with sales@vendor.example to get a valid license.", c1901dd56cdbea5274fa48bf2a7f57eeb, buttons,
+                                    System.Windows.Forms.MessageBoxIcon.Stop);
+                                    // A failed unlock returns from the whole method, skipping
+                                    // every remaining file without calling disableProcess.
+                                    return;
+                                }
+                            }
+                            catch
+                            {
+                                buttons = MessageBoxButtons.OK;
+                                DialogResult result;
+                                result = MessageBox.Show("Incorrect License" + Environment.NewLine + "Contact with sales@vendor.example to get a valid license.", c1901dd56cdbea5274fa48bf2a7f57eeb, buttons, System.Windows.Forms.MessageBoxIcon.Stop);
+                                return;
+                            }
+                            imap.Ssl = true;
+                            imap.Port = c2479f75b5cf656dca84a02169cee41b8;
+                            bool isToConnect = imap.Connect(c475d2682931a7c682c506b9c7fb60ed9);
+                            bool uConnected = true;
+                            if (isToConnect == true)
+                            {
+                                uConnected = imap.Login(cc23d8f504bc6c5d9e9ea7c9af32282f1, c299ab74be697e300b9b7a6da1687563a);
+
+                                if (uConnected == true)
+                                {
+                                    PersonalStorage pst = null;
+                                    // Checked before the file is opened, so setting this flag
+                                    // stops the loop ahead of the next file without touching it.
+                                    if (c581cddba3943312733e6958d7d05eb7d)
+                                        break;
+                                    string dstMbox = String.Empty;
+                                    int mboxIdx = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                                    // Without a backslash in the path, dstMbox stays empty and the
+                                    // target becomes the entered folder followed by "/".
+                                    if (mboxIdx != -1)
+                                    {
+                                        dstMbox = srcMboxFiles[i].ToString().Substring(mboxIdx + 1);
+                                        // This assumes a four-character extension. For
+                                        // "C:\mail\archive.pst" the name is "archive.pst", which
+                                        // becomes "archive". A file name shorter than four
+                                        // characters throws here. The per-file catch then shows
+                                        // the message and ends the whole run.
+                                        dstMbox = dstMbox.Substring(0, dstMbox.Length - 4); // remove .pst
+                                    }
+                                    string sDestination = c2f231968649a9adc3735f3fa53e7ceee.Text.ToString();
+                                    String name = String.Empty;
+                                    try
+                                    {
+                                        sDestination = sDestination + "/" + dstMbox;
+                                        // First try to create "parent/name" directly. If the
+                                        // server refuses, create the parent alone, reload the
+                                        // folder list, and retry the nested name. For example,
+                                        // "Archive/archive" fails, then "Archive" is created, then
+                                        // "Archive/archive".
+                                        uConnected = imap.CreateMailbox(sDestination);
+                                        if (uConnected == false)
+                                        {
+                                            sDestination = c2f231968649a9adc3735f3fa53e7ceee.Text.ToString();
+                                            uConnected = imap.CreateMailbox(sDestination);
+                                            if (uConnected == true)
+                                            {
+                                                loadIMAPFolders(sDestination);
+                                                c8591a635b3d7374cbb8fb3f8afe607f7 = true;
+                                                sDestination = sDestination + "/" + dstMbox;
+                                                uConnected = imap.CreateMailbox(sDestination);
+                                            }
+                                        }
+                                    }
+                                    catch
+                                    {
+
+                                    }
+                                    // uConnected now holds the result of the last CreateMailbox
+                                    // call. The catch above leaves it at whatever value it held
+                                    // before the call that threw.
+                                    if (uConnected == true)
+                                    {
+                                        // These fields are assigned before ReadFolderStructure
+                                        // runs, so they refer to the current session and file
+                                        // while the folder tree is copied.
+                                        c4532fa0894906fe511e27c8d9490f78e = imap;
+                                        c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[i].ToString();
+                                        pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+
+                                        ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
+                                              srcMboxFiles[i].ToString(),String.Empty, cb7af40b3ee374a0eef5c52da3cecc301, null,null,null, imap);
+                                        pst.Dispose();
+
+                                        // When this flag is set, the loop breaks before
+                                        // Disconnect. The flag is then handled after the loop by
+                                        // the rerun branch.
+                                        if (c56ff0f49b96cdb953b24dcc59ca3f76b == true)
+                                            break;
+                                        try {
+                                            bool success;
+                                            success = imap.Disconnect();
+                                        }
+                                        catch { }
+                                    }
+                                    else
+                                    {
+                                        buttons = MessageBoxButtons.OK;
+                                        // All three branches show the same warning. Any other
+                                        // value of this field shows nothing but still stops the
+                                        // run.
+                                        if (c20bd3762d36f6c257349b5df72a0e3b4 == 24 || c20bd3762d36f6c257349b5df72a0e3b4 == 25)
+                                        {
+                                            DialogResult result;
+                                            result = MessageBox.Show(c1901dd56cdbea5274fa48bf2a7f57eeb + " was unable to create '" + c2f231968649a9adc3735f3fa53e7ceee.Text.ToString() + "'",
+                                                c1901dd56cdbea5274fa48bf2a7f57eeb, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
+                                        }
+                                        else if (c20bd3762d36f6c257349b5df72a0e3b4 == 26)
+                                        {
+                                            DialogResult result;
+                                            result = MessageBox.Show(c1901dd56cdbea5274fa48bf2a7f57eeb + " was unable to create '" + c2f231968649a9adc3735f3fa53e7ceee.Text.ToString() + "'",
+                                                c1901dd56cdbea5274fa48bf2a7f57eeb, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
+                                        }
+                                        else if (c20bd3762d36f6c257349b5df72a0e3b4 == 27)
+                                        {
+                                            MessageBox.Show(c1901dd56cdbea5274fa48bf2a7f57eeb + " was unable to create '" + c2f231968649a9adc3735f3fa53e7ceee.Text.ToString() + "'",
+                                                c1901dd56cdbea5274fa48bf2a7f57eeb, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
+                                        }
+                                        disableProcess();
+                                        return;
+                                    }
+                                }
+                            }
+                        }
+                        else
+                        {
+                            Aspose.Email.Clients.Imap.ImapClient client = new Aspose.Email.Clients.Imap.ImapClient(c475d2682931a7c682c506b9c7fb60ed9, c2479f75b5cf656dca84a02169cee41b8, cc23d8f504bc6c5d9e9ea7c9af32282f1, c299ab74be697e300b9b7a6da1687563a);
+                            // The timeout is in milliseconds, so this is 400 seconds per
+                            // operation.
+                            client.Timeout = 400000;
+
+                            PersonalStorage pst = null;
+                            if (c581cddba3943312733e6958d7d05eb7d)
+                                break;
+                            string dstMbox = String.Empty;
+                            int mboxIdx = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                            if (mboxIdx != -1)
+                            {
+                                dstMbox = srcMboxFiles[i].ToString().Substring(mboxIdx + 1);
+                                dstMbox = dstMbox.Substring(0, dstMbox.Length - 4); // remove .pst
+                            }
+                            string sDestination = c2f231968649a9adc3735f3fa53e7ceee.Text.ToString();
+                            String name = String.Empty;
+                            try
+                            {
+                                if (c8591a635b3d7374cbb8fb3f8afe607f7 == true)
+                                    sDestination = sDestination + "/" + dstMbox;
+                                else
+                                    sDestination = sDestination + "/" + dstMbox;
+                                // Creation is skipped when the folder already exists. Any error
+                                // from either call is swallowed, and the copy proceeds into
+                                // sDestination regardless.
+                                if (!client.ExistFolder(sDestination))
+                                {
+                                    client.CreateFolder(sDestination);
+                                }
+                            }
+                            catch
+                            {
+
+                            }
+                            ceff009515a04560a57c831d26e2bdb6a = client;
+                            c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[i].ToString();
+                            pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+
+                            ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
+                                      srcMboxFiles[i].ToString(), String.Empty, cb7af40b3ee374a0eef5c52da3cecc301, client, null,null,null);
+                            pst.Dispose();
+
+                            if (c56ff0f49b96cdb953b24dcc59ca3f76b == true)
+                                break;
+                            try
+                            {
+                                ((Aspose.Email.Clients.CredentialsByHostClient)client).Dispose();
+                            }
+                            catch { }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message);
+                        disableProcess();
+                        return;
+                    }
+                }
+                // The completion messages are shown only when the loop was not stopped by the
+                // rerun flag.
+                if (c56ff0f49b96cdb953b24dcc59ca3f76b == false)
+                {
+                    String finishedMessage;
+                    if (c581cddba3943312733e6958d7d05eb7d)
+                        finishedMessage = "Process Completed successfully.";
+                    else
+                        finishedMessage = "The PST has been successfully uploaded into '";
+                    string resultMailBox = c2f231968649a9adc3735f3fa53e7ceee.Text.Trim();
+                    // The suffix depends on this field's value. Values other than 24–27 add
+                    // nothing to the message.
+                    if (c20bd3762d36f6c257349b5df72a0e3b4 == 24)
+                        finishedMessage +=
+                            "IMAP Mailbox: " + resultMailBox;
+                    if (c20bd3762d36f6c257349b5df72a0e3b4 == 25)
+                        finishedMessage +=
+                            "IMAP Server Mailbox: " + resultMailBox;
+                    if (c20bd3762d36f6c257349b5df72a0e3b4 == 26)
+                        finishedMessage +=
+                            "EWS Mailbox: " + resultMailBox;
+                    if (c20bd3762d36f6c257349b5df72a0e3b4 == 27)
+                        finishedMessage +=
+                            "Office 365 Mailbox: " + resultMailBox;
+                    disableProcess();
+                    DialogResult result = MainWindow.TopMostMessageBox.Show(finishedMessage, c1901dd56cdbea5274fa48bf2a7f57eeb);
+                    // This second notice appears only after the completion message, and only when
+                    // this flag was set during the copy.
+                    if (c2108f4bd3b70abe5c7a26c262d24351c == true)
+                    {
+                        finishedMessage = "Some items where already uploaded.";
+                        DialogResult result1 = MainWindow.TopMostMessageBox.Show(finishedMessage, c1901dd56cdbea5274fa48bf2a7f57eeb);
+                    }
+                }
+                else
+                {
+                    try
+                    {
+                        // The flag is cleared and a second flag set before re-entering, so the
+                        // nested call runs the whole list again from the first file rather than
+                        // resuming at the file where the loop stopped. Each re-entry adds a stack
+                        // frame.
+                        c56ff0f49b96cdb953b24dcc59ca3f76b = false;
+                        c71c8ea0c93e6e43edfc2900a55b39d3c = true;
+
+                        formStartImap();
+                    }
+                    catch
+                    {
+                        disableProcess();
+                    }
+                }
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+                disableProcess();
+			}
+        }
+
+		private void formStart()
+		{
+            try
+            {
+                for (int i = 0; i < srcMboxFiles.Count; i++)
+                {
+                    try
+                    {
+                        // Checked at the top of each iteration, so a set flag skips all remaining
+                        // files.
+                        if (c581cddba3943312733e6958d7d05eb7d == true)
+                            break;
+                        PersonalStorage pst = null;
+                        string ext = String.Empty;
+                        int idx = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                        if (idx != -1)
+                        {
+                            ext = srcMboxFiles[i].ToString().Substring(idx + 1);
+                            // This stores the full file name, extension included, before the
+                            // extension is stripped on the next line.
+                            c4e137110676d7a8a839ac2b7594a6c33 = ext;
+                            // As in formStartImap, this assumes a four-character extension. For
+                            // "archive.pst" it gives "archive".
+                            ext = ext.Substring(0, ext.Length - 4); // remove .pst
+                        }
+                        string sDestination = c2f231968649a9adc3735f3fa53e7ceee.Text.ToString() + "/" + ext;
+                        c503f197259613501e17e40ea2ccc6166 = sDestination;
+                        Aspose.Email.Clients.Exchange.WebService.IEWSClient iClient = Client;
+
+                        String rootUri = this.c9c5562c486a74c52929759afb3457c82.RootUri;
+                        // When checked, items go into the mailbox root itself. Otherwise a folder
+                        // named after the file is created under the root for each file.
+                        if (c429449bf861a568728a178cc39a5773b.Checked)
+                            cb7af40b3ee374a0eef5c52da3cecc301 = iClient.GetFolderInfo(rootUri);
+                        else
+                            cb7af40b3ee374a0eef5c52da3cecc301 = iClient.CreateFolder(rootUri, sDestination);
+
+                        c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[i].ToString();
+                        pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                        // The IMAP clients are passed as null here. The target is given only by
+                        // the folder info chosen above.
+                        ReadFolderStructure(11, pst.RootFolder, pst, null, String.Empty,
+                              srcMboxFiles[i].ToString(), String.Empty, this.cb7af40b3ee374a0eef5c52da3cecc301, null, null, null, null);
+                        pst.Dispose();
+                        if (c56ff0f49b96cdb953b24dcc59ca3f76b == true)
+                            break;
+                    }
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.Message);
+                        disableProcess();
+                        return;
+                    }
+                }
+				// This is disposed once after all files, not per file.
+				if (this.cf43b68d2a10326f9a1d183d27e9dc744 != null)
+					this.cf43b68d2a10326f9a1d183d27e9dc744.Dispose();
+
+                if (c56ff0f49b96cdb953b24dcc59ca3f76b == false)
+                {
+                    string finishedMessage;
+                    if (c581cddba3943312733e6958d7d05eb7d == true)
+                        finishedMessage = "Process Completed successfully.";
+                    else
+                        finishedMessage = "The PST has been successfully uploaded into '";
+                    string mailbox = c2f231968649a9adc3735f3fa53e7ceee.Text.Trim();
+                    // When the root was used, no folder name is shown in the completion text.
+                    if (c429449bf861a568728a178cc39a5773b.Checked == true)
+                        mailbox = String.Empty;
+                    finishedMessage +=
+                       "EWS Mailbox. Folder: " + mailbox;
+                    disableProcess();
+                    MainWindow.TopMostMessageBox.Show(finishedMessage, c1901dd56cdbea5274fa48bf2a7f57eeb);
+                    if (c2108f4bd3b70abe5c7a26c262d24351c == true)
+                    {
+                        finishedMessage = "Some items where already uploaded.";
+                        DialogResult result1 = MainWindow.TopMostMessageBox.Show(finishedMessage, c1901dd56cdbea5274fa48bf2a7f57eeb);
+                    }
+                }
+                else
+                {
+                    try
+                    {
+                        c56ff0f49b96cdb953b24dcc59ca3f76b = false;
+                        c71c8ea0c93e6e43edfc2900a55b39d3c = true;
+                        // As in formStartImap, the rerun begins again at index 0 with the flag
+                        // cleared and the second flag set.
+                        formStart();
+                    }
+                    catch
+                    {
+                        disableProcess();
+                    }
+                }
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message);
+                disableProcess();
+            }
+		}
+
+
+		public static void Registar_Dlls(string filePath)
+		{
+			try
+			{
+				// The /s switch makes regsvr32 run silently. The path is quoted so that paths
+				// containing spaces reach it as one argument.
+				string strParam = "/s \"" + filePath + "\" ";
+				Process oProc = new Process();
+				oProc.StartInfo.FileName = "regsvr32";
+				oProc.StartInfo.Arguments = strParam;
+				// Shell execute must be off for standard output redirection to be allowed.
+				oProc.StartInfo.UseShellExecute = false;
+				oProc.StartInfo.CreateNoWindow = true;
+				oProc.StartInfo.RedirectStandardOutput = true;
+
+				oProc.Start();
+				// This blocks the calling thread until regsvr32 exits. The exit code is not read.
+				oProc.WaitForExit();
+
+				oProc.Close();
+			}
+			catch (Exception exc)
+			{
+				MessageBox.Show(exc.Message);
+			}
+		}
+		private void mapicheck()
+		{
+			try
+			{
+				Redemption.RDOSession Session1 = null;
+
+				// The object is created by class ID. If it is not registered, or Logon throws,
+				// control falls to the catch, which tries to register the helper library.
+				Session1 = (Redemption.RDOSession)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("C80C3C90-F441-43B3-A94C-ED200E6C761F")));
+                Session1.Logon(Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+
+				Session1 = null;
+			}
+			catch
+			{
+				// Plain concatenation, so strInstallationPath must end with a path separator for
+				// the folder name to be appended correctly.
+				string sAspose = strInstallationPath + "ADDITIONAL";
+				string sDll=sAspose + "\\mapisync.dll";
+
+                // Registration is attempted only when the file exists. Otherwise the failure
+                // passes silently.
+                if (System.IO.File.Exists(sDll))
+                {
+                    Registar_Dlls(sDll);
+                }
+			}
+		}
+	}
+}

@@ -39,6 +39,8 @@ namespace PSTConverterWizard
 
                     strSourceDirectory = fsd.FileName;
 
+                    ListSourceFiles(fsd.FileName);
+
                 }
             }
             catch

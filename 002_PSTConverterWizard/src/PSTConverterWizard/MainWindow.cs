@@ -53,6 +53,7 @@ namespace PSTConverterWizard
 
                                 if (uConnected == true)
                                 {
+                                    c4532fa0894906fe511e27c8d9490f78e = imap;
                                     PersonalStorage pst = null;
                                     // Checked before the file is opened, so setting this flag
                                     // stops the loop ahead of the next file without touching it.

@@ -89,6 +89,7 @@ namespace Tests
         {
             closer.Dispose();
             Form.Dispose();
+            Directory.Delete(Folder, true);
         }
     }
 

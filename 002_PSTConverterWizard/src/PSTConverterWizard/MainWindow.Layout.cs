@@ -75,9 +75,9 @@ namespace PSTConverterWizard
             strInstallationPath = Application.StartupPath + "\\";
         }
 
-        private static T Place<T>(Control parent, T control, int x, int y, int width, string text = "") where T : Control
+        private static T Place<T>(Control parent, T control, int x, int y, int width, string text = "", int height = 0) where T : Control
         {
-            control.SetBounds(x, y, width, control is TreeView ? 420 : control.Height);
+            control.SetBounds(x, y, width, height > 0 ? height : control.Height);
             control.Text = text;
             parent.Controls.Add(control);
             return control;
@@ -108,7 +108,7 @@ namespace PSTConverterWizard
             txtSource = Place(this, new TextBox { ReadOnly = true }, 85, 115, 275);
             btnSelectSource = Place(this, new Button(), 370, 113, 90, "Browse...");
             btnSelectSource.Click += btnSelectSource_Click;
-            tvBox = Place(this, new TreeView { CheckBoxes = true, DrawMode = TreeViewDrawMode.OwnerDrawText }, 20, 150, 440);
+            tvBox = Place(this, new TreeView { CheckBoxes = true, DrawMode = TreeViewDrawMode.OwnerDrawText }, 20, 150, 440, height: 420);
             tvBox.AfterCheck += tvBox_AfterCheck;
             tvBox.DrawNode += tvBox_DrawNode;
             update = Place(this, new Label { Visible = false }, 20, 580, 440);
@@ -121,8 +121,7 @@ namespace PSTConverterWizard
             chxExit = Place(this, new CheckBox(), 490, 55, 230, "Save beside the source folder");
             chxFilter = Place(this, new CheckBox(), 730, 55, 230, "Filter");
             cccpepst = Place(this, new CheckBox(), 490, 85, 230, "Copy");
-            panelclone = Place(this, new Panel(), 490, 115, 475);
-            panelclone.Height = 60;
+            panelclone = Place(this, new Panel(), 490, 115, 475, height: 60);
             c1b113180eae16dab2d55c4a0698637e3 = Place(panelclone, new CheckBox(), 0, 5, 300, "One output PST per source file");
             c5d9bde9fcf996b0109664e4690655938 = Place(panelclone, new CheckBox(), 0, 32, 300, "Convert through Redemption");
             chxSplit = Place(this, new CheckBox(), 490, 185, 180, "Split the output PST");
@@ -133,19 +132,16 @@ namespace PSTConverterWizard
             cvCardOption = Place(this, new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }, 600, 215, 180);
             cvCardOption.Items.Add("PST");
             cvCardOption.SelectedIndex = 0;
-            panel1 = Place(this, new Panel(), 490, 245, 475);
-            panel1.Height = 10;
+            panel1 = Place(this, new Panel(), 490, 245, 475, height: 10);
 
             // Mailbox to migrate into: user name, password, and for IMAP the server and port.
             c413d601d3ada40c783e4dc6dfd452918 = Place(this, new TextBox(), 490, 265, 230);
             ccffcacda766f3d7f970ac9650c58c68e = Place(this, new TextBox { UseSystemPasswordChar = true }, 730, 265, 235);
-            panelzip = Place(this, new Panel(), 490, 300, 475);
-            panelzip.Height = 60;
+            panelzip = Place(this, new Panel(), 490, 300, 475, height: 60);
             cfceabc4b3c4c91722ab84be169ccd6ec = Place(panelzip, new TextBox(), 0, 0, 230);
             cb1a04272f1b1607ce15d7a473c004e8a = Place(panelzip, new TextBox(), 240, 0, 80);
             cc17ca872ae6accbe51941a2160b82d18 = Place(panelzip, new CheckBox(), 0, 30, 330, "Migrate through Chilkat IMAP");
-            panelfilter = Place(this, new Panel(), 490, 365, 475);
-            panelfilter.Height = 30;
+            panelfilter = Place(this, new Panel(), 490, 365, 475, height: 30);
             c429449bf861a568728a178cc39a5773b = Place(panelfilter, new CheckBox(), 0, 3, 330, "Write into the mailbox root");
 
             btnConvert = Place(this, new Button(), 490, 420, 110, "Convert");

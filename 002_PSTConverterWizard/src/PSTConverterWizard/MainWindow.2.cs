@@ -353,7 +353,7 @@ namespace PSTConverterWizard
                     cf11226092182f52ad91b0d1f7943e17a = string.Empty;
                     try
                     {
-                        rdoSession = (RDOSession)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00000000-0000-0000-0000-000000000000")));
+                        rdoSession = (RDOSession)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("C80C3C90-F441-43B3-A94C-ED200E6C761F")));
                         rdoSession.Logon(Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value, Missing.Value);
                     }
                     catch

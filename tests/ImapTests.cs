@@ -40,11 +40,16 @@ namespace Tests
                 client.Connect(Server, Port, MailKit.Security.SecureSocketOptions.None);
                 client.Authenticate(user, user + "-secret");
                 var lines = new List<string>();
-                foreach (IMailFolder folder in client.GetFolder(root).GetSubfolders().SelectMany(f => new[] { f }.Concat(f.GetSubfolders().SelectMany(g => new[] { g }.Concat(g.GetSubfolders())))))
+                void Walk(IMailFolder parent)
                 {
-                    folder.Open(FolderAccess.ReadOnly);
-                    lines.Add(folder.FullName + ": " + folder.Count);
+                    foreach (IMailFolder folder in parent.GetSubfolders())
+                    {
+                        folder.Open(FolderAccess.ReadOnly);
+                        lines.Add(folder.FullName + ": " + folder.Count);
+                        Walk(folder);
+                    }
                 }
+                Walk(client.GetFolder(root));
                 return lines.OrderBy(l => l, StringComparer.Ordinal).ToList();
             }
         }

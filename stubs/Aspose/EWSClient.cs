@@ -12,15 +12,9 @@ namespace Aspose.Email.Clients.Exchange
 {
     public class ExchangeFolderInfo
     {
-        internal ExchangeFolderInfo(FolderInfo folder)
-        {
-            Uri = folder.Id.ToString();
-            DisplayName = folder.DisplayName;
-        }
+        internal ExchangeFolderInfo(FolderInfo folder) => Uri = folder.Id.ToString();
 
         public string Uri { get; }
-
-        public string DisplayName { get; }
     }
 
     public class ExchangeMailboxInfo

@@ -1,7 +1,6 @@
 // Stand-in for Aspose.Email's IMAP client: a working client that hands on to MailKit.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using MailKit;
 using MailKit.Net.Imap;
@@ -42,11 +41,12 @@ namespace Aspose.Email.Clients
 
 namespace Aspose.Email.Clients.Imap
 {
+    /// <summary>The program only asks for it, as a login check.</summary>
     public class ImapFolderInfo
     {
-        internal ImapFolderInfo(IMailFolder folder) => Name = folder.FullName;
-
-        public string Name { get; }
+        internal ImapFolderInfo()
+        {
+        }
     }
 
     public class ImapMessageInfo
@@ -91,7 +91,11 @@ namespace Aspose.Email.Clients.Imap
             }
         }
 
-        public ImapFolderInfo GetFolderInfo(string folderName) => new ImapFolderInfo(Session.GetFolder(folderName));
+        public ImapFolderInfo GetFolderInfo(string folderName)
+        {
+            Session.GetFolder(folderName);
+            return new ImapFolderInfo();
+        }
 
         public bool ExistFolder(string folderName)
         {

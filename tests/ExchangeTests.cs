@@ -29,7 +29,7 @@ namespace Tests
         {
             using (var w = Migrate("carol", "secret"))
             {
-                Assert.Equal("The PST has been successfully uploaded into 'EWS Mailbox. Folder: Migrated", w.Messages.Single());
+                Assert.Equal("The PST has been successfully uploaded into 'EWS Mailbox. Folder: Migrated", Assert.Single(w.Messages));
                 string a = w.Folder + "/a.pst", b = w.Folder + "/b.pst";
                 Assert.Equal(new[] { " [IPF.Note]: " }.Concat(Pst.Tree(a).Skip(1).Select(l => "\\Migrated/a" + l)).Concat(Pst.Tree(b).Skip(1).Select(l => "\\Migrated/b" + l))
                     .Select(l => l.Replace("IPF.Appointment", "IPF.Note")), Pst.Tree(Path.Combine(w.Folder, "carol.pst")).Where(l => l.Count(c => c == '\\') != 1 || l.StartsWith(" ")));
@@ -41,7 +41,7 @@ namespace Tests
         {
             using (var w = Migrate("dave", "secret", root: true))
             {
-                Assert.Equal("The PST has been successfully uploaded into 'EWS Mailbox. Folder: ", w.Messages.Single());
+                Assert.Equal("The PST has been successfully uploaded into 'EWS Mailbox. Folder: ", Assert.Single(w.Messages));
                 Assert.Equal(new[] { " [IPF.Note]: ", "\\Inbox [IPF.Note]: a inbox 1, a inbox 2, a inbox 3, b inbox 1, b inbox 2, b inbox 3", "\\Inbox\\Sub [IPF.Note]: a sub 1, a sub 2, b sub 1, b sub 2",
                     "\\Calendar [IPF.Note]: a meeting, b meeting" }, Pst.Tree(Path.Combine(w.Folder, "dave.pst")));
             }
@@ -52,7 +52,7 @@ namespace Tests
         {
             using (var w = Migrate("erin", ""))
             {
-                Assert.Contains("user name and password", w.Messages.Single());
+                Assert.Contains("user name and password", Assert.Single(w.Messages));
                 Assert.False(File.Exists(Path.Combine(w.Folder, "erin.pst")));
             }
         }

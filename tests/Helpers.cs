@@ -23,6 +23,7 @@ namespace Tests
         public readonly List<string> Messages = new List<string>();
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "pstcw-" + Guid.NewGuid().ToString("N"));
         readonly System.Threading.Timer closer;
+        readonly HashSet<Form> answered = new HashSet<Form>();
 
         public Window()
         {
@@ -32,12 +33,13 @@ namespace Tests
             // Message boxes are answered as a user would, and what they said is kept.
             closer = new System.Threading.Timer(_ =>
             {
-                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
-                {
-                    lock (Messages)
+                // A box still open at the next tick (a slow machine) is not counted twice.
+                lock (Messages)
+                    foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && answered.Add(f)).ToList())
+                    {
                         Messages.Add((string)box.GetType().GetField("msgbox_text", Any).GetValue(box));
-                    box.BeginInvoke(new MethodInvoker(box.Close));
-                }
+                        box.BeginInvoke(new MethodInvoker(box.Close));
+                    }
             }, null, 300, 300);
         }
 

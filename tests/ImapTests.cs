@@ -75,20 +75,20 @@ namespace Tests
         {
             using (var w = Migrate("bob", "wrong"))
             {
-                Assert.Contains("invalid server name", w.Messages.Single());
+                Assert.Contains("invalid server name", Assert.Single(w.Messages));
                 Assert.True(w.Get<Button>("c55b8158879bcf41c0b65487ff3dca9b5").Enabled && w.Get<TextBox>("c413d601d3ada40c783e4dc6dfd452918").Enabled);
                 Assert.Empty(Mailbox("bob", "INBOX"));
                 Assert.Throws<FolderNotFoundException>(() => Mailbox("bob", w.Get<TextBox>("txtFile").Text));
             }
             using (var w = Migrate("bob", " "))
-                Assert.Contains("requires the Microsoft 365 username", w.Messages.Single());
+                Assert.Contains("requires the Microsoft 365 username", Assert.Single(w.Messages));
         }
 
         [Fact]
         public void ChilkatStopsAtItsLicenceCheck()
         {
             using (var w = Migrate("bob", "bob-secret", chilkat: true))
-                Assert.Equal("Chilkart IMAP not recognizing blank mail check", w.Messages.Single());
+                Assert.Equal("Chilkart IMAP not recognizing blank mail check", Assert.Single(w.Messages));
         }
 
         [Fact]

@@ -2,7 +2,6 @@
 // check, UnlockComponent, always refuses: no key is made for it here.
 using System;
 using System.IO;
-using System.Linq;
 using System.Text;
 using Aspose.Email.Clients;
 using MailKit;
@@ -33,7 +32,7 @@ namespace Chilkat
         public Mailboxes ListMailboxes(string reference, string wildcardedMailbox)
         {
             IMailFolder folder = reference == "" ? session.GetFolder(session.PersonalNamespaces[0]) : session.GetFolder(reference);
-            return new Mailboxes(folder.GetSubfolders(false).Select(f => f.FullName).ToArray());
+            return new Mailboxes(folder.GetSubfolders(false).Count);
         }
 
         public bool AppendMime(string mailbox, string mimeText) =>
@@ -41,12 +40,11 @@ namespace Chilkat
 
         public bool SelectMailbox(string mailbox) => Try(() => { selected = session.GetFolder(mailbox); selected.Open(FolderAccess.ReadWrite); });
 
-        /// <summary>Searches the selected mailbox: "ALL", or "HEADER name value".</summary>
+        /// <summary>Searches the selected mailbox with "HEADER name value".</summary>
         public MessageSet Search(string criteria, bool bUid)
         {
             string[] words = criteria.Split(new[] { ' ' }, 3);
-            SearchQuery query = words[0] == "HEADER" ? SearchQuery.HeaderContains(words[1], words[2].Trim('"')) : SearchQuery.All;
-            return new MessageSet(selected.Search(query).Count);
+            return new MessageSet(selected.Search(SearchQuery.HeaderContains(words[1], words[2])).Count);
         }
 
         static bool Try(Action action)
@@ -65,13 +63,9 @@ namespace Chilkat
 
     public class Mailboxes
     {
-        readonly string[] names;
+        internal Mailboxes(int count) => Count = count;
 
-        internal Mailboxes(string[] names) => this.names = names;
-
-        public int Count => names.Length;
-
-        public string GetName(int index) => names[index];
+        public int Count { get; }
     }
 
     public class MessageSet

@@ -22,7 +22,6 @@ namespace PSTConverterWizard
         /// <summary>Lists the .pst files of the folder under one root node, each checked.</summary>
         private void ListSourceFiles(string folder)
         {
-            tvBox.Clear();
             TreeNode root = tvBox.Nodes.Add(folder, folder);
             foreach (string file in Directory.GetFiles(folder, "*.pst").OrderBy(f => f))
                 root.Nodes.Add(folder + "\\" + Path.GetFileName(file), Path.GetFileName(file)).Checked = true;

@@ -2,6 +2,7 @@
 // check, UnlockComponent, always refuses: no key is made for it here.
 using System;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Aspose.Email.Clients;
 using MailKit;
@@ -32,7 +33,7 @@ namespace Chilkat
         public Mailboxes ListMailboxes(string reference, string wildcardedMailbox)
         {
             IMailFolder folder = reference == "" ? session.GetFolder(session.PersonalNamespaces[0]) : session.GetFolder(reference);
-            return new Mailboxes(folder.GetSubfolders(false).Count);
+            return new Mailboxes(folder.GetSubfolders(false).Select(f => f.FullName).ToArray());
         }
 
         public bool AppendMime(string mailbox, string mimeText) =>
@@ -63,9 +64,11 @@ namespace Chilkat
 
     public class Mailboxes
     {
-        internal Mailboxes(int count) => Count = count;
+        readonly string[] names;
 
-        public int Count { get; }
+        internal Mailboxes(string[] names) => this.names = names;
+
+        public int Count => names.Length;
     }
 
     public class MessageSet

@@ -15,7 +15,7 @@ namespace Tests
         const string Server = "127.0.0.1";
         const int Port = 10143;
 
-        static Window Migrate(string user, string password, bool chilkat = false)
+        static Window Migrate(string user, string password, bool chilkat = false, int clicks = 1)
         {
             var w = new Window();
             Pst.Make(w.Folder, "a");
@@ -27,7 +27,8 @@ namespace Tests
             w.Get<TextBox>("c413d601d3ada40c783e4dc6dfd452918").Text = user;
             w.Get<TextBox>("ccffcacda766f3d7f970ac9650c58c68e").Text = password;
             w.Get<CheckBox>("cc17ca872ae6accbe51941a2160b82d18").Checked = chilkat;
-            w.Click("c55b8158879bcf41c0b65487ff3dca9b5");
+            for (int click = 0; click < clicks; click++)
+                w.Click("c55b8158879bcf41c0b65487ff3dca9b5");
             w.WaitFor(() => w.Messages.Count > 0 && !w.Get<System.ComponentModel.BackgroundWorker>("MigrationWorker").IsBusy);
             return w;
         }
@@ -73,7 +74,8 @@ namespace Tests
         [Fact]
         public void AWrongPasswordOrAnEmptyFieldEndsBeforeAnyCopy()
         {
-            using (var w = Migrate("bob", "wrong"))
+            // The second click comes while the account check runs: it starts nothing, and throws nothing.
+            using (var w = Migrate("bob", "wrong", clicks: 2))
             {
                 Assert.Contains("invalid server name", Assert.Single(w.Messages));
                 Assert.True(w.Get<Button>("c55b8158879bcf41c0b65487ff3dca9b5").Enabled && w.Get<TextBox>("c413d601d3ada40c783e4dc6dfd452918").Enabled);

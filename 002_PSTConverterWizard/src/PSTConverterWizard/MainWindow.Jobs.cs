@@ -48,6 +48,9 @@ namespace PSTConverterWizard
 
         private void btnMigrate_Click(object sender, EventArgs e)
         {
+            // A click while a migration runs starts nothing; the running one ends as before.
+            if (MigrationWorker.IsBusy)
+                return;
             srcMboxFiles = CheckedSourceFiles();
             c2108f4bd3b70abe5c7a26c262d24351c = false;
             MigrationWorker.RunWorkerAsync();

@@ -135,11 +135,15 @@ namespace PSTConverterWizard
             panel1 = Place(this, new Panel(), 490, 245, 475, height: 10);
 
             // Mailbox to migrate into: user name, password, and for IMAP the server and port.
-            c413d601d3ada40c783e4dc6dfd452918 = Place(this, new TextBox(), 490, 265, 230);
-            ccffcacda766f3d7f970ac9650c58c68e = Place(this, new TextBox { UseSystemPasswordChar = true }, 730, 265, 235);
+            Place(this, new Label(), 490, 268, 70, "User name");
+            c413d601d3ada40c783e4dc6dfd452918 = Place(this, new TextBox(), 565, 265, 155);
+            Place(this, new Label(), 730, 268, 65, "Password");
+            ccffcacda766f3d7f970ac9650c58c68e = Place(this, new TextBox { UseSystemPasswordChar = true }, 800, 265, 165);
             panelzip = Place(this, new Panel(), 490, 300, 475, height: 60);
-            cfceabc4b3c4c91722ab84be169ccd6ec = Place(panelzip, new TextBox(), 0, 0, 230);
-            cb1a04272f1b1607ce15d7a473c004e8a = Place(panelzip, new TextBox(), 240, 0, 80);
+            Place(panelzip, new Label(), 0, 3, 70, "Server");
+            cfceabc4b3c4c91722ab84be169ccd6ec = Place(panelzip, new TextBox(), 75, 0, 155);
+            Place(panelzip, new Label(), 240, 3, 65, "Port");
+            cb1a04272f1b1607ce15d7a473c004e8a = Place(panelzip, new TextBox(), 310, 0, 80);
             cc17ca872ae6accbe51941a2160b82d18 = Place(panelzip, new CheckBox(), 0, 30, 330, "Migrate through Chilkat IMAP");
             panelfilter = Place(this, new Panel(), 490, 365, 475, height: 30);
             c429449bf861a568728a178cc39a5773b = Place(panelfilter, new CheckBox(), 0, 3, 330, "Write into the mailbox root");

@@ -53,10 +53,14 @@ namespace Tests
                 string a = Pst.Make(w.Folder, "a");
                 using (var file = File.OpenWrite(a))
                     file.SetLength(file.Length - 5);
+                // A source that can't be opened at all is skipped and logged too.
+                File.WriteAllText(Path.Combine(w.Folder, "b.pst"), "not a PST");
                 string output = Path.Combine(w.Folder, "all.pst");
                 Convert(w, output);
                 Assert.True(w.Said("Some items could not be converted."));
-                Assert.Contains("a meeting", File.ReadAllText(Path.Combine(w.Folder, "PSTMigratorlog.txt")));
+                string log = File.ReadAllText(Path.Combine(w.Folder, "PSTMigratorlog.txt"));
+                Assert.Contains("a meeting", log);
+                Assert.Contains("Skipped " + w.Folder + "\\b.pst: ", log);
                 Assert.Contains("\\a\\Calendar [IPF.Appointment]: ", Pst.Tree(output));
                 Assert.Contains("\\a\\Inbox\\Sub [IPF.Note]: a sub 1, a sub 2", Pst.Tree(output));
             }

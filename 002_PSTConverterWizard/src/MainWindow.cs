@@ -55,8 +55,9 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 
 		// Login is tried only after Connect succeeds. success2 starts as true so that a failed
 		// Connect alone still reaches the failure branch below. The session is closed straight
-		// away because this is only a credential check; the transfer runs later on its own thread.
-		if (success == true){success2 = imap.Login(username, c299ab74be697e300b9b7a6da1687563a);if (success2 == true){bool g = imap.Disconnect();}}
+		// away, whether the login passed or not, because this is only a credential check; the
+		// transfer runs later on its own thread.
+		if (success == true){success2 = imap.Login(username, c299ab74be697e300b9b7a6da1687563a);bool g = imap.Disconnect();}
 
 		if (success == false||success2 == false){if (c20bd3762d36f6c257349b5df72a0e3b4 == 24||c20bd3762d36f6c257349b5df72a0e3b4 == 25){System.Windows.Forms.MessageBox.Show("Please check not to enter header 'tags' in these fields if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 
@@ -156,7 +157,7 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		UpdateDestinationFolder(destinationFolder);c8591a635b3d7374cbb8fb3f8afe607f7 = true;}}
 		imapClient.Dispose();}
 		
-		catch{if (c20bd3762d36f6c257349b5df72a0e3b4 == 24||c20bd3762d36f6c257349b5df72a0e3b4 == 25){System.Windows.Forms.MessageBox.Show("Please check not to enter header 'tags' in these fields if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
+		catch{if (imapClient != null){imapClient.Dispose();}if (c20bd3762d36f6c257349b5df72a0e3b4 == 24||c20bd3762d36f6c257349b5df72a0e3b4 == 25){System.Windows.Forms.MessageBox.Show("Please check not to enter header 'tags' in these fields if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 26){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 27){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 		EndMigrationMethod();return;}}

@@ -81,11 +81,11 @@ namespace Aspose.Email.Clients.Imap
             {
                 if (session == null)
                 {
-                    var opened = new MailKit.Net.Imap.ImapClient { Timeout = Math.Min(Timeout, ConnectionTimeout) };
-                    ImapSession.Connect(opened, host, port, false);
-                    opened.Authenticate(username, password);
-                    opened.Timeout = Timeout;
-                    session = opened;
+                    // Kept from the start, so that Dispose closes a connection whose login failed.
+                    session = new MailKit.Net.Imap.ImapClient { Timeout = Math.Min(Timeout, ConnectionTimeout) };
+                    ImapSession.Connect(session, host, port, false);
+                    session.Authenticate(username, password);
+                    session.Timeout = Timeout;
                 }
                 return session;
             }

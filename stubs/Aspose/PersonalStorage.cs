@@ -41,8 +41,20 @@ namespace Aspose.Email.Storage.Pst
         {
             var pst = new PersonalStorage(new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete));
             var reader = new BinaryReader(pst.file);
-            if (reader.ReadString() != Magic)
+            string magic = null;
+            try
+            {
+                magic = reader.ReadString();
+            }
+            catch (EndOfStreamException)
+            {
+            }
+            if (magic != Magic)
+            {
+                // A file that is not a PST is let go at once, as a file that opens is at Dispose.
+                pst.Dispose();
                 throw new InvalidDataException(path + " is not a PST file of this stand-in.");
+            }
             try
             {
                 while (pst.file.Position < pst.file.Length)

@@ -105,6 +105,7 @@ namespace PSTConverterWizard
                             {
                                 c9e1021512a93bdda23fe77858161ff08 = strFolder;
                                 RdoFolder = RdoFolder.Folders.Add(strFolder);
+                                strPath = strPath + "\\" + strFolder;
                                 cfdf59452cc5c7a636204b2f2a14f7cb9 = RdoFolder;
                             }
                             catch
@@ -133,6 +134,7 @@ namespace PSTConverterWizard
                                         {
                                             contentFolder = contentFolder.Remove(markIndex, contentFolder.Length - markIndex);
                                         }
+                                        strPath = strPath + "\\" + contentFolder;
                                         try
                                         {
                                             // A name ending in a well-known folder name creates a
@@ -150,10 +152,10 @@ namespace PSTConverterWizard
                                                 RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderDeletedItems);
                                             else if ((contentFolder.ToLower().EndsWith("drafts")))
                                                 RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderDrafts);
-                                            else if (contentFolder.ToLower().EndsWith("sent items") || contentFolder.ToLower().EndsWith("sent mail"))
-                                                RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderSentMail);
                                             else if (contentFolder.ToLower().EndsWith("unsent items"))
                                                 RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderOutbox);
+                                            else if (contentFolder.ToLower().EndsWith("sent items") || contentFolder.ToLower().EndsWith("sent mail"))
+                                                RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderSentMail);
                                             else if (contentFolder.ToLower().EndsWith("calendar logging_ids"))
                                                 RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderCalendar);
                                             else if (contentFolder.ToLower().EndsWith("contacts"))
@@ -167,7 +169,6 @@ namespace PSTConverterWizard
                                             // for example when it already exists. The folder is
                                             // then looked up by its full path, which this method
                                             // builds up alongside.
-                                            strPath = strPath + "\\" + contentFolder;
                                             RdoFolder = RdoSession.GetFolderFromPath(strPath);
                                         }
 
@@ -187,6 +188,7 @@ namespace PSTConverterWizard
                                             remainingPath = remainingPath.Remove(markIndex, remainingPath.Length - markIndex);
                                         }
                                         string contentFolder = remainingPath;
+                                        strPath = strPath + "\\" + remainingPath;
                                         try
                                         {
                                             if (contentFolder.ToLower().EndsWith("notes"))
@@ -199,10 +201,10 @@ namespace PSTConverterWizard
                                                 RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderDeletedItems);
                                             else if ((contentFolder.ToLower().EndsWith("drafts")))
                                                 RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderDrafts);
-                                            else if (contentFolder.ToLower().EndsWith("sent items") || contentFolder.ToLower().EndsWith("sent mail"))
-                                                RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderSentMail);
                                             else if (contentFolder.ToLower().EndsWith("unsent items"))
                                                 RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderOutbox);
+                                            else if (contentFolder.ToLower().EndsWith("sent items") || contentFolder.ToLower().EndsWith("sent mail"))
+                                                RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderSentMail);
                                             else if (folderInfo.ContainerClass == "IPF.Appointment")
                                                 RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderCalendar);
                                             else if (folderInfo.ContainerClass.IndexOf("IPF.Contact", 0) == 0)
@@ -212,7 +214,6 @@ namespace PSTConverterWizard
                                         }
                                         catch
                                         {
-                                            strPath = strPath + "\\" + remainingPath;
                                             RdoFolder = RdoSession.GetFolderFromPath(strPath);
                                         }
                                     }
@@ -518,10 +519,16 @@ namespace PSTConverterWizard
                         // the top folder in a split file.
                         c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[index].ToString();
                         sourceStorage = PersonalStorage.FromFile(srcMboxFiles[index].ToString());
-                        ReadFolderStructure(0, sourceStorage.RootFolder, sourceStorage, folderInfo_Write, "", srcMboxFiles[index].ToString(), "", null, null, rdoFolder, rdoSession, null);
-                        // The source file is released before the next one opens. This is skipped
-                        // if ReadFolderStructure throws.
-                        sourceStorage.Dispose();
+                        try
+                        {
+                            ReadFolderStructure(0, sourceStorage.RootFolder, sourceStorage, folderInfo_Write, "", srcMboxFiles[index].ToString(), "", null, null, rdoFolder, rdoSession, null);
+                        }
+                        finally
+                        {
+                            // The source file is released before the next one opens, also when
+                            // ReadFolderStructure throws.
+                            sourceStorage.Dispose();
+                        }
                         if (rdoFolder != null)
                             rdoFolder = null;
 
@@ -530,8 +537,12 @@ namespace PSTConverterWizard
                         if (c56ff0f49b96cdb953b24dcc59ca3f76b)
                             break;
                     }
-                    catch
+                    catch (System.Exception Exe)
                     {
+                        // The file is skipped: it is logged, and the run's end says that some
+                        // items could not be converted.
+                        c2108f4bd3b70abe5c7a26c262d24351c = true;
+                        WriteLogs("Skipped " + srcMboxFiles[index].ToString() + ": " + Exe.Message);
                     }
                 }
 
@@ -548,9 +559,11 @@ namespace PSTConverterWizard
                     else
                         messageText = "Folder structure retained with Redemption.";
                     string openAfterMigration = c2f231968649a9adc3735f3fa53e7ceee.Text.Trim();
-                    // In per-source or split modes, the file reported is the first numbered one:
-                    // the last four characters are replaced by "_1.pst".
-                    if (c1b113180eae16dab2d55c4a0698637e3.Checked || c9a4e3e0583d06d0cb06942e95b704f12.Checked)
+                    // In per-source mode the file reported is the last one written. In split mode
+                    // it is the first numbered one: the last four characters are replaced by "_1.pst".
+                    if (c1b113180eae16dab2d55c4a0698637e3.Checked)
+                        openAfterMigration = c22e332353470531a49ea8c2e4ddeb301;
+                    else if (c9a4e3e0583d06d0cb06942e95b704f12.Checked)
                     {
                         openAfterMigration = openAfterMigration.Substring(0, openAfterMigration.Length - 4);
                         openAfterMigration += "_1.pst";
@@ -593,13 +606,22 @@ namespace PSTConverterWizard
                         // find it still set and loop again.
                         c56ff0f49b96cdb953b24dcc59ca3f76b = false;
                         c71c8ea0c93e6e43edfc2900a55b39d3c = true;
+                        // The Redemption session lets go of the partial output first, as at the
+                        // end of a run; the next run logs on again.
+                        if (c5d9bde9fcf996b0109664e4690655938.Checked && rdoSession != null)
+                        {
+                            rdoSession.Logoff();
+                            rdoSession = null;
+                        }
                         // The partial output is deleted before converting again from the start.
                         // Only the path held in this field is removed.
                         File.Delete(c22e332353470531a49ea8c2e4ddeb301);
                         ConvertMBoxFilesLaptop();
                     }
-                    catch
+                    catch (System.Exception Exe)
                     {
+                        MessageBox.Show(Exe.Message);
+                        ResetControls();
                     }
                 }
             }

@@ -111,22 +111,30 @@ namespace PSTConverterWizard
                                         // while the folder tree is copied.
                                         c4532fa0894906fe511e27c8d9490f78e = imap;
                                         c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[i].ToString();
-                                        pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                                        try
+                                        {
+                                            pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 
-                                        ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
-                                              srcMboxFiles[i].ToString(),String.Empty, cb7af40b3ee374a0eef5c52da3cecc301, null,null,null, imap);
-                                        pst.Dispose();
+                                            ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
+                                                  srcMboxFiles[i].ToString(),String.Empty, cb7af40b3ee374a0eef5c52da3cecc301, null,null,null, imap);
+                                        }
+                                        finally
+                                        {
+                                            // The file and the session are closed however the copy
+                                            // ends: done, thrown, or asking for the rerun.
+                                            if (pst != null)
+                                                pst.Dispose();
+                                            try {
+                                                bool success;
+                                                success = imap.Disconnect();
+                                            }
+                                            catch { }
+                                        }
 
-                                        // When this flag is set, the loop breaks before
-                                        // Disconnect. The flag is then handled after the loop by
-                                        // the rerun branch.
+                                        // When this flag is set, the loop breaks. The flag is then
+                                        // handled after the loop by the rerun branch.
                                         if (c56ff0f49b96cdb953b24dcc59ca3f76b == true)
                                             break;
-                                        try {
-                                            bool success;
-                                            success = imap.Disconnect();
-                                        }
-                                        catch { }
                                     }
                                     else
                                     {
@@ -156,6 +164,16 @@ namespace PSTConverterWizard
                                     }
                                 }
                             }
+                            // A server that can't be reached, or that refuses the login, ends the
+                            // run with a warning instead of skipping the file.
+                            if (isToConnect == false || uConnected == false)
+                            {
+                                imap.Disconnect();
+                                MessageBox.Show(c1901dd56cdbea5274fa48bf2a7f57eeb + " was unable to log on to '" + c475d2682931a7c682c506b9c7fb60ed9 + "'",
+                                    c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                                disableProcess();
+                                return;
+                            }
                         }
                         else
                         {
@@ -182,9 +200,9 @@ namespace PSTConverterWizard
                                     sDestination = sDestination + "/" + dstMbox;
                                 else
                                     sDestination = sDestination + "/" + dstMbox;
-                                // Creation is skipped when the folder already exists. Any error
-                                // from either call is swallowed, and the copy proceeds into
-                                // sDestination regardless.
+                                // Creation is skipped when the folder already exists. An error
+                                // from either call closes the session and goes on to the
+                                // per-file handler, which ends the run with its message.
                                 if (!client.ExistFolder(sDestination))
                                 {
                                     client.CreateFolder(sDestination);
@@ -192,23 +210,33 @@ namespace PSTConverterWizard
                             }
                             catch
                             {
-
+                                client.Dispose();
+                                throw;
                             }
                             ceff009515a04560a57c831d26e2bdb6a = client;
                             c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[i].ToString();
-                            pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                            try
+                            {
+                                pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 
-                            ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
-                                      srcMboxFiles[i].ToString(), String.Empty, cb7af40b3ee374a0eef5c52da3cecc301, client, null,null,null);
-                            pst.Dispose();
+                                ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
+                                          srcMboxFiles[i].ToString(), String.Empty, cb7af40b3ee374a0eef5c52da3cecc301, client, null,null,null);
+                            }
+                            finally
+                            {
+                                // As in the Chilkat branch, the file and the session are closed
+                                // however the copy ends.
+                                if (pst != null)
+                                    pst.Dispose();
+                                try
+                                {
+                                    ((Aspose.Email.Clients.CredentialsByHostClient)client).Dispose();
+                                }
+                                catch { }
+                            }
 
                             if (c56ff0f49b96cdb953b24dcc59ca3f76b == true)
                                 break;
-                            try
-                            {
-                                ((Aspose.Email.Clients.CredentialsByHostClient)client).Dispose();
-                            }
-                            catch { }
                         }
                     }
                     catch (Exception ex)
@@ -317,11 +345,18 @@ namespace PSTConverterWizard
 
                         c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[i].ToString();
                         pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
-                        // The IMAP clients are passed as null here. The target is given only by
-                        // the folder info chosen above.
-                        ReadFolderStructure(11, pst.RootFolder, pst, null, String.Empty,
-                              srcMboxFiles[i].ToString(), String.Empty, this.cb7af40b3ee374a0eef5c52da3cecc301, null, null, null, null);
-                        pst.Dispose();
+                        try
+                        {
+                            // The IMAP clients are passed as null here. The target is given only by
+                            // the folder info chosen above.
+                            ReadFolderStructure(11, pst.RootFolder, pst, null, String.Empty,
+                                  srcMboxFiles[i].ToString(), String.Empty, this.cb7af40b3ee374a0eef5c52da3cecc301, null, null, null, null);
+                        }
+                        finally
+                        {
+                            // Released also when the copy throws and the handler below ends the run.
+                            pst.Dispose();
+                        }
                         if (c56ff0f49b96cdb953b24dcc59ca3f76b == true)
                             break;
                     }
@@ -417,6 +452,8 @@ namespace PSTConverterWizard
 				// control falls to the catch, which tries to register the helper library.
 				Session1 = (Redemption.RDOSession)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("C80C3C90-F441-43B3-A94C-ED200E6C761F")));
                 Session1.Logon(Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
+                // The check's session is closed before it is let go.
+                Session1.Logoff();
 
 				Session1 = null;
 			}

@@ -41,19 +41,16 @@ namespace Aspose.Email.Storage.Pst
         {
             var pst = new PersonalStorage(new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite | FileShare.Delete));
             var reader = new BinaryReader(pst.file);
-            string magic = null;
             try
             {
-                magic = reader.ReadString();
+                if (reader.ReadString() != Magic)
+                    throw new InvalidDataException(path + " is not a PST file of this stand-in.");
             }
-            catch (EndOfStreamException)
-            {
-            }
-            if (magic != Magic)
+            catch
             {
                 // A file that is not a PST is let go at once, as a file that opens is at Dispose.
                 pst.Dispose();
-                throw new InvalidDataException(path + " is not a PST file of this stand-in.");
+                throw;
             }
             try
             {

@@ -36,7 +36,7 @@ namespace Tests
                 Assert.Equal(Expected(a, "\\a").Concat(Expected(b, "\\b")), tree.Where(l => l.Count(c => c == '\\') > 1));
                 Assert.Contains("\\a\\Calendar [IPF.Appointment]: a meeting", tree);
 
-                w.Get<CheckBox>("c1b113180eae16dab2d55c4a0698637e3").Checked = true;
+                w.Get<CheckBox>("chxPstPerSource").Checked = true;
                 File.WriteAllText(Path.Combine(w.Folder, "out", "all_a.pst"), "taken");
                 w.Messages.Clear();
                 Convert(w, output);
@@ -76,14 +76,14 @@ namespace Tests
                     file.SetLength(2147483648L + 1);
                 w.Get<CheckBox>("chxSplit").Checked = true;
                 var storage = PersonalStorage.Create(output, FileFormatVersion.Unicode);
-                w.Set("cf43b68d2a10326f9a1d183d27e9dc744", storage);
-                w.Set("c22e332353470531a49ea8c2e4ddeb301", output);
-                w.Set("c25b78563dd5679116223a26f352f554d", full);
-                w.Set("cfcac272f144f728099d4112676b047f4", "all");
-                w.Set("c08df7eed6b75fdeb679db63d1f8e15f5", w.Folder + "\\a.pst");
+                w.Set("outputPst", storage);
+                w.Set("outputPstPath", output);
+                w.Set("currentOutputPstPath", full);
+                w.Set("outputDisplayName", "all");
+                w.Set("currentSourcePath", w.Folder + "\\a.pst");
                 using (var source = PersonalStorage.FromFile(a))
                     w.Call("ReadFolderStructure", 0, source.RootFolder, source, storage.RootFolder.AddSubFolder("a"), "", a, "", null, null, null, null, null);
-                w.Get<PersonalStorage>("cf43b68d2a10326f9a1d183d27e9dc744").Dispose();
+                w.Get<PersonalStorage>("outputPst").Dispose();
 
                 Assert.Equal(Expected(a, "\\a"), Pst.Tree(Path.Combine(w.Folder, "all_1.pst")).Skip(2));
                 Assert.Equal(new[] { " [IPF.Note]: ", "\\a [IPF.Note]: ", "\\a\\Inbox [IPF.Note]: " }, Pst.Tree(output));
@@ -104,15 +104,15 @@ namespace Tests
                 using (var source = PersonalStorage.FromFile(a))
                 {
                     w.Call("ReadFolderStructure", 0, source.RootFolder, source, top, "", a, "", null, null, null, null, null);
-                    Assert.True(w.Get<bool>("c56ff0f49b96cdb953b24dcc59ca3f76b"));
+                    Assert.True(w.Get<bool>("rerunRequired"));
                     Assert.False(File.Exists(Path.Combine(w.Folder, "PSTMigratorlog.txt")));
 
-                    w.Set("c56ff0f49b96cdb953b24dcc59ca3f76b", false);
-                    w.Set("c71c8ea0c93e6e43edfc2900a55b39d3c", true);
+                    w.Set("rerunRequired", false);
+                    w.Set("isRerun", true);
                     w.Call("ReadFolderStructure", 0, source.RootFolder, source, top, "", a, "", null, null, null, null, null);
                 }
-                Assert.False(w.Get<bool>("c56ff0f49b96cdb953b24dcc59ca3f76b"));
-                Assert.True(w.Get<bool>("c2108f4bd3b70abe5c7a26c262d24351c"));
+                Assert.False(w.Get<bool>("rerunRequired"));
+                Assert.True(w.Get<bool>("itemsSkipped"));
                 Assert.Equal(6, File.ReadAllLines(Path.Combine(w.Folder, "PSTMigratorlog.txt")).Length);
             }
         }

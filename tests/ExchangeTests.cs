@@ -16,11 +16,11 @@ namespace Tests
             Pst.Make(w.Folder, "b");
             w.Call("ListSourceFiles", w.Folder);
             w.Get<TextBox>("txtFile").Text = "Migrated";
-            w.Get<TextBox>("c413d601d3ada40c783e4dc6dfd452918").Text = user;
-            w.Get<TextBox>("ccffcacda766f3d7f970ac9650c58c68e").Text = password;
-            w.Get<CheckBox>("c429449bf861a568728a178cc39a5773b").Checked = root;
-            w.Click("c55b8158879bcf41c0b65487ff3dca9b5");
-            w.WaitFor(() => w.Messages.Count > 0 && w.Get<Button>("c55b8158879bcf41c0b65487ff3dca9b5").Enabled);
+            w.Get<TextBox>("txtUserName").Text = user;
+            w.Get<TextBox>("txtPassword").Text = password;
+            w.Get<CheckBox>("chxMailboxRoot").Checked = root;
+            w.Click("btnMigrate");
+            w.WaitFor(() => w.Messages.Count > 0 && w.Get<Button>("btnMigrate").Enabled);
             return w;
         }
 

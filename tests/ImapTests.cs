@@ -22,13 +22,13 @@ namespace Tests
             Pst.Make(w.Folder, "b");
             w.Call("ListSourceFiles", w.Folder);
             w.Type(27);
-            w.Get<TextBox>("cfceabc4b3c4c91722ab84be169ccd6ec").Text = Server;
-            w.Get<TextBox>("cb1a04272f1b1607ce15d7a473c004e8a").Text = Port.ToString();
-            w.Get<TextBox>("c413d601d3ada40c783e4dc6dfd452918").Text = user;
-            w.Get<TextBox>("ccffcacda766f3d7f970ac9650c58c68e").Text = password;
-            w.Get<CheckBox>("cc17ca872ae6accbe51941a2160b82d18").Checked = chilkat;
+            w.Get<TextBox>("txtServer").Text = Server;
+            w.Get<TextBox>("txtPort").Text = Port.ToString();
+            w.Get<TextBox>("txtUserName").Text = user;
+            w.Get<TextBox>("txtPassword").Text = password;
+            w.Get<CheckBox>("chxChilkat").Checked = chilkat;
             for (int click = 0; click < clicks; click++)
-                w.Click("c55b8158879bcf41c0b65487ff3dca9b5");
+                w.Click("btnMigrate");
             w.WaitFor(() => w.Messages.Count > 0 && !w.Get<System.ComponentModel.BackgroundWorker>("MigrationWorker").IsBusy);
             return w;
         }
@@ -67,7 +67,7 @@ namespace Tests
                 w.WaitFor(() => w.Said("successfully uploaded"));
                 Assert.Contains(destination, w.Messages.Last());
                 Assert.Equal(Expected(destination, "a", "b"), Mailbox("alice", destination));
-                w.WaitFor(() => w.Get<Button>("c55b8158879bcf41c0b65487ff3dca9b5").Enabled && !w.Get<Button>("c8d45a284c7ce0496e968c2e3b516fe3b").Enabled);
+                w.WaitFor(() => w.Get<Button>("btnMigrate").Enabled && !w.Get<Button>("btnStop").Enabled);
             }
         }
 
@@ -78,7 +78,7 @@ namespace Tests
             using (var w = Migrate("bob", "wrong", clicks: 2))
             {
                 Assert.Contains("invalid server name", Assert.Single(w.Messages));
-                Assert.True(w.Get<Button>("c55b8158879bcf41c0b65487ff3dca9b5").Enabled && w.Get<TextBox>("c413d601d3ada40c783e4dc6dfd452918").Enabled);
+                Assert.True(w.Get<Button>("btnMigrate").Enabled && w.Get<TextBox>("txtUserName").Enabled);
                 Assert.Empty(Mailbox("bob", "INBOX"));
                 Assert.Throws<FolderNotFoundException>(() => Mailbox("bob", w.Get<TextBox>("txtFile").Text));
             }
@@ -101,7 +101,7 @@ namespace Tests
             {
                 var imap = new Chilkat.Imap { Port = Port };
                 Assert.True(imap.Connect(Server) && imap.Login("alice", "alice-secret") && imap.CreateMailbox("Chilkat/a") == false && imap.CreateMailbox("Chilkat"));
-                w.Set("c4532fa0894906fe511e27c8d9490f78e", imap);
+                w.Set("chilkatSession", imap);
                 w.Call("loadIMAPFolders", "Chilkat");
                 Assert.True(imap.CreateMailbox("Chilkat/a"));
                 w.Call("ReadFolderStructure", 21, source.RootFolder, source, null, "Chilkat/a", "a.pst", "", null, null, null, null, imap);
@@ -118,10 +118,10 @@ namespace Tests
             {
                 client.CreateFolder("Again");
                 w.Call("ReadFolderStructure", 21, source.RootFolder, source, null, "Again", "a.pst", "", null, client, null, null, null);
-                Assert.False(w.Get<bool>("c2108f4bd3b70abe5c7a26c262d24351c"));
-                w.Set("c71c8ea0c93e6e43edfc2900a55b39d3c", true);
+                Assert.False(w.Get<bool>("itemsSkipped"));
+                w.Set("isRerun", true);
                 w.Call("ReadFolderStructure", 21, source.RootFolder, source, null, "Again", "a.pst", "", null, client, null, null, null);
-                Assert.True(w.Get<bool>("c2108f4bd3b70abe5c7a26c262d24351c"));
+                Assert.True(w.Get<bool>("itemsSkipped"));
                 Assert.Equal(new[] { "Again/Calendar: 1", "Again/Inbox/Sub: 2", "Again/Inbox: 3" }, Mailbox("bob", "Again"));
             }
         }

@@ -24,13 +24,13 @@ namespace PSTConverterWizard
         {
             try
             {
-                long fileSize = new FileInfo(c25b78563dd5679116223a26f352f554d).Length;
+                long fileSize = new FileInfo(currentOutputPstPath).Length;
                 // The default of 2147483648 bytes (2 GiB) stays in force when the selector value
                 // matches none of the cases below.
                 long fLimitSize = 2147483648;
 
 
-                switch (cf5e4efe3b5acbb40e2b3a27ecc197450)
+                switch (cbSplit.SelectedIndex)
                 {
                     case FFILE_SIZE_LIMIT:
                         {
@@ -57,40 +57,40 @@ namespace PSTConverterWizard
                 // numbered file may end slightly above the limit.
                 if (fileSize > fLimitSize)
                 {
-                    c6fe4b081447d0b2f4169305733a08617 = true;
+                    splitDone = true;
                     // This counter gives the numeric suffix for both the file name and the display
                     // name. It only ever grows, so each split gets a higher number.
-                    c5ecd72818bd7a912261328f53549f7d3++;
+                    splitCounter++;
 
                     RDOPstStore rdoNewPstStore = null;
 
-                    if (c5d9bde9fcf996b0109664e4690655938.Checked)
+                    if (chxRedemption.Checked)
                     {
                         try
                         {
-                            string strNewPst = c22e332353470531a49ea8c2e4ddeb301;
+                            string strNewPst = outputPstPath;
                             // This drops the last four characters, assumed to be ".pst", and
                             // appends the counter. For example, "D:\out\mail.pst" with the counter
                             // at 2 becomes "D:\out\mail_2.pst". The path is built from the base
                             // name each time, not from the previous split file, so suffixes do not
                             // pile up.
                             strNewPst = strNewPst.Remove(strNewPst.Length - 4, 4);
-                            strNewPst = strNewPst + "_" + c5ecd72818bd7a912261328f53549f7d3.ToString() + ".pst";
+                            strNewPst = strNewPst + "_" + splitCounter.ToString() + ".pst";
                             // From here on, the size check measures the new file instead of the
                             // full one.
-                            c25b78563dd5679116223a26f352f554d = strNewPst;
+                            currentOutputPstPath = strNewPst;
                             string strFolder = string.Empty;
-                            int lastIndex_FileName1 = c08df7eed6b75fdeb679db63d1f8e15f5.LastIndexOf('\\');
+                            int lastIndex_FileName1 = currentSourcePath.LastIndexOf('\\');
                             if (lastIndex_FileName1 != -1)
                             {
-                                strFolder = c08df7eed6b75fdeb679db63d1f8e15f5.Substring(lastIndex_FileName1 + 1);
+                                strFolder = currentSourcePath.Substring(lastIndex_FileName1 + 1);
                                 // The source file name without its folder and its four-character
                                 // extension becomes the top folder in the new file. This matches
                                 // the layout of the first output file.
                                 strFolder = strFolder.Substring(0, strFolder.Length - 4);
                             }
-                            string destinationPSTPath_Write = cfcac272f144f728099d4112676b047f4 + "_" + c5ecd72818bd7a912261328f53549f7d3.ToString();
-                            cf11226092182f52ad91b0d1f7943e17a = destinationPSTPath_Write;
+                            string destinationPSTPath_Write = outputDisplayName + "_" + splitCounter.ToString();
+                            currentDisplayName = destinationPSTPath_Write;
 
                             // The new file's display name has the same "_N" suffix as its file
                             // name. GetFolderFromPath then finds the file's root through "\\" plus
@@ -103,10 +103,10 @@ namespace PSTConverterWizard
                             //Create subfolder with new PST
                             try
                             {
-                                c9e1021512a93bdda23fe77858161ff08 = strFolder;
+                                topFolderName = strFolder;
                                 RdoFolder = RdoFolder.Folders.Add(strFolder);
                                 strPath = strPath + "\\" + strFolder;
-                                cfdf59452cc5c7a636204b2f2a14f7cb9 = RdoFolder;
+                                splitTopRdoFolder = RdoFolder;
                             }
                             catch
                             {
@@ -234,28 +234,28 @@ namespace PSTConverterWizard
                     {
                         // The previous output file is closed before a new one is created and
                         // assigned to the same field.
-                        cf43b68d2a10326f9a1d183d27e9dc744.Dispose();
-                        string strNewPst = c22e332353470531a49ea8c2e4ddeb301;
+                        outputPst.Dispose();
+                        string strNewPst = outputPstPath;
                         strNewPst = strNewPst.Remove(strNewPst.Length - 4, 4);
-                        strNewPst = strNewPst + "_" + c5ecd72818bd7a912261328f53549f7d3.ToString() + ".pst";
-                        c25b78563dd5679116223a26f352f554d = strNewPst;
-                        cf43b68d2a10326f9a1d183d27e9dc744 = PersonalStorage.Create(strNewPst, FileFormatVersion.Unicode);
-                        string strPath = cfcac272f144f728099d4112676b047f4 + "_" + c5ecd72818bd7a912261328f53549f7d3.ToString();
+                        strNewPst = strNewPst + "_" + splitCounter.ToString() + ".pst";
+                        currentOutputPstPath = strNewPst;
+                        outputPst = PersonalStorage.Create(strNewPst, FileFormatVersion.Unicode);
+                        string strPath = outputDisplayName + "_" + splitCounter.ToString();
                         // The display name gets the same "_N" suffix as in the other back-end.
-                        cf43b68d2a10326f9a1d183d27e9dc744.Store.ChangeDisplayName(strPath);
+                        outputPst.Store.ChangeDisplayName(strPath);
                         string strFolder = string.Empty;
-                        int lastIndex_FileName1 = c08df7eed6b75fdeb679db63d1f8e15f5.LastIndexOf('\\');
+                        int lastIndex_FileName1 = currentSourcePath.LastIndexOf('\\');
                         if (lastIndex_FileName1 != -1)
                         {
-                            strFolder = c08df7eed6b75fdeb679db63d1f8e15f5.Substring(lastIndex_FileName1 + 1);
+                            strFolder = currentSourcePath.Substring(lastIndex_FileName1 + 1);
                             strFolder = strFolder.Substring(0, strFolder.Length - 4);
                         }
                         try
                         {
                             // If this add fails, folderInfo_Write keeps the folder that was passed
                             // in, and the path below is rebuilt from there.
-                            folderInfo_Write = (cf43b68d2a10326f9a1d183d27e9dc744.RootFolder.AddSubFolder(strFolder));
-                            cffc77f8c02d6a943f267f8f7b36a1ee7 = folderInfo_Write;
+                            folderInfo_Write = (outputPst.RootFolder.AddSubFolder(strFolder));
+                            splitTopFolder = folderInfo_Write;
                         }
                         catch
                         {
@@ -345,13 +345,13 @@ namespace PSTConverterWizard
             {
                 RDOSession rdoSession = null;
 
-                if (c5d9bde9fcf996b0109664e4690655938.Checked)
+                if (chxRedemption.Checked)
                 {
                     PrepareRedemptionSession();
                     // Per-run state is cleared because this method calls itself again after a
                     // cancelled run.
-                    c9e1021512a93bdda23fe77858161ff08 = string.Empty;
-                    cf11226092182f52ad91b0d1f7943e17a = string.Empty;
+                    topFolderName = string.Empty;
+                    currentDisplayName = string.Empty;
                     try
                     {
                         rdoSession = (RDOSession)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("C80C3C90-F441-43B3-A94C-ED200E6C761F")));
@@ -370,18 +370,18 @@ namespace PSTConverterWizard
 
                 // In single-output mode, the output store is opened once here, before the loop. In
                 // per-source mode, it is opened inside the loop.
-                if (!c1b113180eae16dab2d55c4a0698637e3.Checked)
+                if (!chxPstPerSource.Checked)
                 {
-                    if (c5d9bde9fcf996b0109664e4690655938.Checked)
+                    if (chxRedemption.Checked)
                     {
                         try
                         {
-                            c22e332353470531a49ea8c2e4ddeb301 = c2f231968649a9adc3735f3fa53e7ceee.Text;
-                            c25b78563dd5679116223a26f352f554d = c22e332353470531a49ea8c2e4ddeb301;
-                            cfcac272f144f728099d4112676b047f4 = cf7d03fcf624241a2beed5d7af3297972.FileName;
-                            cf11226092182f52ad91b0d1f7943e17a = cf7d03fcf624241a2beed5d7af3297972.FileName;
-                            rdoPstStore = rdoSession.Stores.AddPSTStore(c2f231968649a9adc3735f3fa53e7ceee.Text.Trim(), 1, cf7d03fcf624241a2beed5d7af3297972.FileName); //Adding PST file to store
-                            string strPath = "\\\\" + cf7d03fcf624241a2beed5d7af3297972.FileName;
+                            outputPstPath = txtFile.Text;
+                            currentOutputPstPath = outputPstPath;
+                            outputDisplayName = browserDialog.FileName;
+                            currentDisplayName = browserDialog.FileName;
+                            rdoPstStore = rdoSession.Stores.AddPSTStore(txtFile.Text.Trim(), 1, browserDialog.FileName); //Adding PST file to store
+                            string strPath = "\\\\" + browserDialog.FileName;
                             rdoFolder = rdoSession.GetFolderFromPath(strPath);
                             // The root is kept so that each source file's top folder is added
                             // under the store root, not under the previous source's folder.
@@ -393,11 +393,11 @@ namespace PSTConverterWizard
                     }
                     else
                     {
-                        c22e332353470531a49ea8c2e4ddeb301 = c2f231968649a9adc3735f3fa53e7ceee.Text;
-                        c25b78563dd5679116223a26f352f554d = c22e332353470531a49ea8c2e4ddeb301;
-                        cfcac272f144f728099d4112676b047f4 = cf7d03fcf624241a2beed5d7af3297972.FileName;
-                        cf43b68d2a10326f9a1d183d27e9dc744 = PersonalStorage.Create(c2f231968649a9adc3735f3fa53e7ceee.Text.Trim(), FileFormatVersion.Unicode);
-                        cf43b68d2a10326f9a1d183d27e9dc744.Store.ChangeDisplayName(cfcac272f144f728099d4112676b047f4);
+                        outputPstPath = txtFile.Text;
+                        currentOutputPstPath = outputPstPath;
+                        outputDisplayName = browserDialog.FileName;
+                        outputPst = PersonalStorage.Create(txtFile.Text.Trim(), FileFormatVersion.Unicode);
+                        outputPst.Store.ChangeDisplayName(outputDisplayName);
                     }
                 }
 
@@ -406,7 +406,7 @@ namespace PSTConverterWizard
                     try
                     {
                         // This flag ends the loop before the next source file starts.
-                        if (c581cddba3943312733e6958d7d05eb7d)
+                        if (stopRequested)
                             break;
 
                         PersonalStorage sourceStorage = null;
@@ -422,11 +422,11 @@ namespace PSTConverterWizard
                         }
                         FolderInfo folderInfo_Write = null;
 
-                        if (c1b113180eae16dab2d55c4a0698637e3.Checked)
+                        if (chxPstPerSource.Checked)
                         {
-                            if (c5d9bde9fcf996b0109664e4690655938.Checked)
+                            if (chxRedemption.Checked)
                             {
-                                string strNewPst = c2f231968649a9adc3735f3fa53e7ceee.Text.Substring(0, c2f231968649a9adc3735f3fa53e7ceee.Text.Length - 4);
+                                string strNewPst = txtFile.Text.Substring(0, txtFile.Text.Length - 4);
                                 strNewPst = strNewPst + "_" + strFolder + ".pst";
                                 // When the per-source output name is taken, a counter is appended
                                 // until a free name is found, trying at most 100 times. strFolder
@@ -436,18 +436,18 @@ namespace PSTConverterWizard
                                 {
                                     for (int count = 0; count < 100; count++)
                                     {
-                                        strNewPst = c2f231968649a9adc3735f3fa53e7ceee.Text.Substring(0, c2f231968649a9adc3735f3fa53e7ceee.Text.Length - 4);
+                                        strNewPst = txtFile.Text.Substring(0, txtFile.Text.Length - 4);
                                         strFolder = strFolder + "_" + count.ToString();
                                         strNewPst = strNewPst + "_" + strFolder + ".pst";
                                         if (!File.Exists(strNewPst))
                                             break;
                                     }
                                 }
-                                string strDisplayName = cf7d03fcf624241a2beed5d7af3297972.FileName + "_" + strFolder;
-                                c22e332353470531a49ea8c2e4ddeb301 = strNewPst;
-                                c25b78563dd5679116223a26f352f554d = c22e332353470531a49ea8c2e4ddeb301;
-                                cfcac272f144f728099d4112676b047f4 = strDisplayName;
-                                cf11226092182f52ad91b0d1f7943e17a = strDisplayName;
+                                string strDisplayName = browserDialog.FileName + "_" + strFolder;
+                                outputPstPath = strNewPst;
+                                currentOutputPstPath = outputPstPath;
+                                outputDisplayName = strDisplayName;
+                                currentDisplayName = strDisplayName;
                                 rdoPstStore = rdoSession.Stores.AddPSTStore(strNewPst, 1, strDisplayName); //Adding PST file to store
                                 string strPath = "\\\\" + strDisplayName;
                                 rdoFolder = rdoSession.GetFolderFromPath(strPath);
@@ -456,38 +456,38 @@ namespace PSTConverterWizard
                             {
                                 // Each per-source output file closes the previous one first, so
                                 // only one file is ever open through this field.
-                                if (cf43b68d2a10326f9a1d183d27e9dc744 != null)
-                                    cf43b68d2a10326f9a1d183d27e9dc744.Dispose();
-                                string strNewPst = c2f231968649a9adc3735f3fa53e7ceee.Text.Substring(0, c2f231968649a9adc3735f3fa53e7ceee.Text.Length - 4);
+                                if (outputPst != null)
+                                    outputPst.Dispose();
+                                string strNewPst = txtFile.Text.Substring(0, txtFile.Text.Length - 4);
                                 strNewPst = strNewPst + "_" + strFolder + ".pst";
                                 if (File.Exists(strNewPst))
                                 {
                                     for (int count = 0; count < 100; count++)
                                     {
-                                        strNewPst = c2f231968649a9adc3735f3fa53e7ceee.Text.Substring(0, c2f231968649a9adc3735f3fa53e7ceee.Text.Length - 4);
+                                        strNewPst = txtFile.Text.Substring(0, txtFile.Text.Length - 4);
                                         strFolder = strFolder + "_" + count.ToString();
                                         strNewPst = strNewPst + "_" + strFolder + ".pst";
                                         if (!File.Exists(strNewPst))
                                             break;
                                     }
                                 }
-                                string strDisplayName = cf7d03fcf624241a2beed5d7af3297972.FileName + "_" + strFolder;
-                                c22e332353470531a49ea8c2e4ddeb301 = strNewPst;
-                                c25b78563dd5679116223a26f352f554d = c22e332353470531a49ea8c2e4ddeb301;
-                                cfcac272f144f728099d4112676b047f4 = strDisplayName;
-                                cf43b68d2a10326f9a1d183d27e9dc744 = PersonalStorage.Create(strNewPst.Trim(), FileFormatVersion.Unicode);
-                                cf43b68d2a10326f9a1d183d27e9dc744.Store.ChangeDisplayName(strDisplayName);
-                                folderInfo_Write = cf43b68d2a10326f9a1d183d27e9dc744.RootFolder;
+                                string strDisplayName = browserDialog.FileName + "_" + strFolder;
+                                outputPstPath = strNewPst;
+                                currentOutputPstPath = outputPstPath;
+                                outputDisplayName = strDisplayName;
+                                outputPst = PersonalStorage.Create(strNewPst.Trim(), FileFormatVersion.Unicode);
+                                outputPst.Store.ChangeDisplayName(strDisplayName);
+                                folderInfo_Write = outputPst.RootFolder;
                             }
                         }
                         else
                         {
-                            if (c5d9bde9fcf996b0109664e4690655938.Checked)
+                            if (chxRedemption.Checked)
                             {
                                 rdoFolder = rdoRootFolder;
                                 try
                                 {
-                                    c9e1021512a93bdda23fe77858161ff08 = strFolder;
+                                    topFolderName = strFolder;
                                     rdoFolder = rdoFolder.Folders.Add(strFolder);
                                 }
                                 catch
@@ -497,7 +497,7 @@ namespace PSTConverterWizard
                                     // "arch_3". This retry is not itself guarded, so a failure
                                     // here drops the whole source file.
                                     strFolder = strFolder + "_" + index.ToString();
-                                    c9e1021512a93bdda23fe77858161ff08 = strFolder;
+                                    topFolderName = strFolder;
                                     rdoFolder = rdoFolder.Folders.Add(strFolder);
                                 }
                             }
@@ -505,19 +505,19 @@ namespace PSTConverterWizard
                             {
                                 try
                                 {
-                                    folderInfo_Write = cf43b68d2a10326f9a1d183d27e9dc744.RootFolder.AddSubFolder(strFolder);
+                                    folderInfo_Write = outputPst.RootFolder.AddSubFolder(strFolder);
                                 }
                                 catch
                                 {
                                     strFolder = strFolder + "_" + index.ToString();
-                                    folderInfo_Write = cf43b68d2a10326f9a1d183d27e9dc744.RootFolder.AddSubFolder(strFolder);
+                                    folderInfo_Write = outputPst.RootFolder.AddSubFolder(strFolder);
                                 }
                             }
                         }
 
                         // The current source path is kept for CheckPstSize, which needs it to name
                         // the top folder in a split file.
-                        c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[index].ToString();
+                        currentSourcePath = srcMboxFiles[index].ToString();
                         sourceStorage = PersonalStorage.FromFile(srcMboxFiles[index].ToString());
                         try
                         {
@@ -534,62 +534,62 @@ namespace PSTConverterWizard
 
                         // This flag ends the loop, and the cleanup below deletes the output file
                         // and restarts the whole conversion.
-                        if (c56ff0f49b96cdb953b24dcc59ca3f76b)
+                        if (rerunRequired)
                             break;
                     }
                     catch (System.Exception Exe)
                     {
                         // The file is skipped: it is logged, and the run's end says that some
                         // items could not be converted.
-                        c2108f4bd3b70abe5c7a26c262d24351c = true;
+                        itemsSkipped = true;
                         WriteLogs("Skipped " + srcMboxFiles[index].ToString() + ": " + Exe.Message);
                     }
                 }
 
                 // This closes the last Aspose output file, both in single-output mode and after
                 // the final per-source file.
-                if (cf43b68d2a10326f9a1d183d27e9dc744 != null)
-                    cf43b68d2a10326f9a1d183d27e9dc744.Dispose();
+                if (outputPst != null)
+                    outputPst.Dispose();
 
-                if (!c56ff0f49b96cdb953b24dcc59ca3f76b)
+                if (!rerunRequired)
                 {
                     string messageText = string.Empty;
-                    if (c581cddba3943312733e6958d7d05eb7d)
+                    if (stopRequested)
                         messageText = "Folder structure not retained with Redemption.";
                     else
                         messageText = "Folder structure retained with Redemption.";
-                    string openAfterMigration = c2f231968649a9adc3735f3fa53e7ceee.Text.Trim();
+                    string openAfterMigration = txtFile.Text.Trim();
                     // In per-source mode the file reported is the last one written. In split mode
                     // it is the first numbered one: the last four characters are replaced by "_1.pst".
-                    if (c1b113180eae16dab2d55c4a0698637e3.Checked)
-                        openAfterMigration = c22e332353470531a49ea8c2e4ddeb301;
-                    else if (c9a4e3e0583d06d0cb06942e95b704f12.Checked)
+                    if (chxPstPerSource.Checked)
+                        openAfterMigration = outputPstPath;
+                    else if (chxSplit.Checked)
                     {
                         openAfterMigration = openAfterMigration.Substring(0, openAfterMigration.Length - 4);
                         openAfterMigration += "_1.pst";
                     }
                     messageText += "Migration complete. " + openAfterMigration;
                     string PSTPath = string.Empty;
-                    int lastIndex_FileName = c2f231968649a9adc3735f3fa53e7ceee.Text.LastIndexOf('\\');
+                    int lastIndex_FileName = txtFile.Text.LastIndexOf('\\');
                     if (lastIndex_FileName != -1)
                     {
-                        PSTPath = c2f231968649a9adc3735f3fa53e7ceee.Text.Substring(0);
+                        PSTPath = txtFile.Text.Substring(0);
                         // This keeps the folder part of the output path, including its trailing
                         // backslash, so that Explorer can open it.
                         PSTPath = PSTPath.Remove(lastIndex_FileName + 1);
                     }
                     ResetControls();
                     // Log off only after all writing is done.
-                    if (c5d9bde9fcf996b0109664e4690655938.Checked && rdoSession != null)
+                    if (chxRedemption.Checked && rdoSession != null)
                     {
                         rdoSession.Logoff();
                         rdoSession = null;
                     }
-                    MainWindow.TopMostMessageBox.Show(messageText, c1901dd56cdbea5274fa48bf2a7f57eeb);
-                    if (c2108f4bd3b70abe5c7a26c262d24351c)
+                    MainWindow.TopMostMessageBox.Show(messageText, messageCaption);
+                    if (itemsSkipped)
                     {
                         messageText = "Some items could not be converted.";
-                        MainWindow.TopMostMessageBox.Show(messageText, c1901dd56cdbea5274fa48bf2a7f57eeb);
+                        MainWindow.TopMostMessageBox.Show(messageText, messageCaption);
                     }
                     // Explorer opens the folder only when the output path contained a backslash
                     // and that folder exists.
@@ -604,18 +604,18 @@ namespace PSTConverterWizard
                     {
                         // The restart flag is cleared first. Otherwise the recursive call would
                         // find it still set and loop again.
-                        c56ff0f49b96cdb953b24dcc59ca3f76b = false;
-                        c71c8ea0c93e6e43edfc2900a55b39d3c = true;
+                        rerunRequired = false;
+                        isRerun = true;
                         // The Redemption session lets go of the partial output first, as at the
                         // end of a run; the next run logs on again.
-                        if (c5d9bde9fcf996b0109664e4690655938.Checked && rdoSession != null)
+                        if (chxRedemption.Checked && rdoSession != null)
                         {
                             rdoSession.Logoff();
                             rdoSession = null;
                         }
                         // The partial output is deleted before converting again from the start.
                         // Only the path held in this field is removed.
-                        File.Delete(c22e332353470531a49ea8c2e4ddeb301);
+                        File.Delete(outputPstPath);
                         ConvertMBoxFilesLaptop();
                     }
                     catch (System.Exception Exe)

@@ -42,7 +42,7 @@ namespace PSTConverterWizard
         private void btnConvert_Click(object sender, EventArgs e)
         {
             srcMboxFiles = CheckedSourceFiles();
-            c2108f4bd3b70abe5c7a26c262d24351c = false;
+            itemsSkipped = false;
             ConvertMBoxFilesLaptop();
         }
 
@@ -52,20 +52,20 @@ namespace PSTConverterWizard
             if (MigrationWorker.IsBusy)
                 return;
             srcMboxFiles = CheckedSourceFiles();
-            c2108f4bd3b70abe5c7a26c262d24351c = false;
+            itemsSkipped = false;
             MigrationWorker.RunWorkerAsync();
         }
 
         private void btnStop_Click(object sender, EventArgs e)
         {
-            c581cddba3943312733e6958d7d05eb7d = true;
+            stopRequested = true;
         }
 
         /// <summary>Gives the form back after a conversion.</summary>
         private void ResetControls()
         {
-            c581cddba3943312733e6958d7d05eb7d = c56ff0f49b96cdb953b24dcc59ca3f76b = c71c8ea0c93e6e43edfc2900a55b39d3c = c6fe4b081447d0b2f4169305733a08617 = false;
-            c5ecd72818bd7a912261328f53549f7d3 = 0;
+            stopRequested = rerunRequired = isRerun = splitDone = false;
+            splitCounter = 0;
             btnConvert.Enabled = true;
         }
 
@@ -77,10 +77,10 @@ namespace PSTConverterWizard
                 Invoke(new MethodInvoker(EndMigrationMethod));
                 return;
             }
-            c55b8158879bcf41c0b65487ff3dca9b5.Enabled = c413d601d3ada40c783e4dc6dfd452918.Enabled = ccffcacda766f3d7f970ac9650c58c68e.Enabled = true;
-            cfceabc4b3c4c91722ab84be169ccd6ec.Enabled = cb1a04272f1b1607ce15d7a473c004e8a.Enabled = true;
-            c8d45a284c7ce0496e968c2e3b516fe3b.Enabled = false;
-            c581cddba3943312733e6958d7d05eb7d = c56ff0f49b96cdb953b24dcc59ca3f76b = c71c8ea0c93e6e43edfc2900a55b39d3c = c8591a635b3d7374cbb8fb3f8afe607f7 = false;
+            btnMigrate.Enabled = txtUserName.Enabled = txtPassword.Enabled = true;
+            txtServer.Enabled = txtPort.Enabled = true;
+            btnStop.Enabled = false;
+            stopRequested = rerunRequired = isRerun = destinationFolderChanged = false;
         }
 
         private void disableProcess() => EndMigrationMethod();
@@ -102,7 +102,7 @@ namespace PSTConverterWizard
 
         private void RunMigration()
         {
-            if (c20bd3762d36f6c257349b5df72a0e3b4 >= 24 && c20bd3762d36f6c257349b5df72a0e3b4 <= 27)
+            if (temptypeid >= 24 && temptypeid <= 27)
                 formStartImap();
             else
                 formStart();
@@ -113,22 +113,22 @@ namespace PSTConverterWizard
         {
             try
             {
-                if (c413d601d3ada40c783e4dc6dfd452918.Text.Trim() == "" || ccffcacda766f3d7f970ac9650c58c68e.Text.Trim() == "")
+                if (txtUserName.Text.Trim() == "" || txtPassword.Text.Trim() == "")
                 {
-                    MessageBox.Show("Please enter the user name and password of the Exchange / Office 365 mailbox.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    MessageBox.Show("Please enter the user name and password of the Exchange / Office 365 mailbox.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                     EndMigrationMethod();
                     return;
                 }
                 LoadProxySettings(-1);
-                cc23d8f504bc6c5d9e9ea7c9af32282f1 = c413d601d3ada40c783e4dc6dfd452918.Text;
-                c299ab74be697e300b9b7a6da1687563a = ccffcacda766f3d7f970ac9650c58c68e.Text;
-                Client = EWSClient.GetEWSClient("https://outlook.office365.com/EWS/Exchange.asmx", cc23d8f504bc6c5d9e9ea7c9af32282f1, c299ab74be697e300b9b7a6da1687563a);
-                c9c5562c486a74c52929759afb3457c82 = Client.GetMailboxInfo();
+                userName = txtUserName.Text;
+                userPassword = txtPassword.Text;
+                Client = EWSClient.GetEWSClient("https://outlook.office365.com/EWS/Exchange.asmx", userName, userPassword);
+                mailboxInfo = Client.GetMailboxInfo();
                 MigrationStartMethod();
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Unable to sign in to the Exchange / Office 365 mailbox: " + ex.Message, c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                MessageBox.Show("Unable to sign in to the Exchange / Office 365 mailbox: " + ex.Message, messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 EndMigrationMethod();
             }
         }
@@ -136,7 +136,7 @@ namespace PSTConverterWizard
         /// <summary>Lists the server's folders under folder through the current Chilkat session.</summary>
         private void loadIMAPFolders(string folder)
         {
-            c4532fa0894906fe511e27c8d9490f78e.ListMailboxes(folder, "*");
+            chilkatSession.ListMailboxes(folder, "*");
         }
 
         private void PrepareRedemptionSession()
@@ -155,18 +155,18 @@ namespace PSTConverterWizard
         {
             // In the second run a message that the mailbox folder already holds is skipped.
             Func<string, bool> uploaded = id => false;
-            if (c71c8ea0c93e6e43edfc2900a55b39d3c && mode == 11)
+            if (isRerun && mode == 11)
                 uploaded = Client.ListMessages(exchangeFolder.Uri).Select(m => m.MessageId).ToList().Contains;
-            else if (c71c8ea0c93e6e43edfc2900a55b39d3c && client != null)
+            else if (isRerun && client != null)
                 uploaded = client.ListMessages(imapFolder).Select(m => m.MessageId).ToList().Contains;
-            else if (c71c8ea0c93e6e43edfc2900a55b39d3c && imap != null && imap.SelectMailbox(imapFolder))
+            else if (isRerun && imap != null && imap.SelectMailbox(imapFolder))
                 uploaded = id => imap.Search("HEADER Message-ID " + id, true).Count > 0;
 
             foreach (MessageInfo messageInfo in folderInfo.GetContents())
             {
-                if (c581cddba3943312733e6958d7d05eb7d)
+                if (stopRequested)
                     return;
-                if (mode == 0 && c9a4e3e0583d06d0cb06942e95b704f12.Checked)
+                if (mode == 0 && chxSplit.Checked)
                     CheckPstSize(ref folderInfo_Write, strTreePath, strCurrentFolder, folderInfo, ref rdoFolder, rdoSession);
                 MapiMessage message;
                 try
@@ -181,7 +181,7 @@ namespace PSTConverterWizard
                 MailMessage mail = message.ToMailMessage(new MailConversionOptions());
                 if (uploaded(mail.MessageId))
                 {
-                    c2108f4bd3b70abe5c7a26c262d24351c = true;
+                    itemsSkipped = true;
                     continue;
                 }
                 try
@@ -207,9 +207,9 @@ namespace PSTConverterWizard
                 catch
                 {
                     // On the first run a failing write ends the walk, and the caller starts once more.
-                    if (!c71c8ea0c93e6e43edfc2900a55b39d3c)
+                    if (!isRerun)
                     {
-                        c56ff0f49b96cdb953b24dcc59ca3f76b = true;
+                        rerunRequired = true;
                         return;
                     }
                     SkipMessage(strTreePath, strCurrentFolder, messageInfo.Subject);
@@ -218,7 +218,7 @@ namespace PSTConverterWizard
 
             foreach (FolderInfo subFolder in folderInfo.GetSubFolders())
             {
-                if (c581cddba3943312733e6958d7d05eb7d || c56ff0f49b96cdb953b24dcc59ca3f76b)
+                if (stopRequested || rerunRequired)
                     return;
                 string name = subFolder.DisplayName;
                 string subImap = imapFolder + "/" + name;
@@ -251,13 +251,13 @@ namespace PSTConverterWizard
                 else
                     imap.CreateMailbox(subImap);
 
-                int splitCount = c5ecd72818bd7a912261328f53549f7d3;
+                int splitCount = splitCounter;
                 ReadFolderStructure(mode, subFolder, pst, subWrite, subImap, strTreePath, strCurrentFolder == "" ? name : strCurrentFolder + "\\" + name, subExchange, client, subRdo, rdoSession, imap);
-                if (splitCount != c5ecd72818bd7a912261328f53549f7d3)
+                if (splitCount != splitCounter)
                 {
                     // The copy moved on to a new numbered file: the rest of this folder goes to its place there.
-                    folderInfo_Write = cffc77f8c02d6a943f267f8f7b36a1ee7;
-                    rdoFolder = cfdf59452cc5c7a636204b2f2a14f7cb9;
+                    folderInfo_Write = splitTopFolder;
+                    rdoFolder = splitTopRdoFolder;
                     foreach (string part in strCurrentFolder.Split(new[] { '\\' }, StringSplitOptions.RemoveEmptyEntries))
                     {
                         if (rdoFolder != null)
@@ -271,7 +271,7 @@ namespace PSTConverterWizard
 
         private void SkipMessage(string sourceFile, string folder, string subject)
         {
-            c2108f4bd3b70abe5c7a26c262d24351c = true;
+            itemsSkipped = true;
             WriteLogs("Skipped a message of " + sourceFile + ", folder '" + folder + "': " + subject);
         }
 

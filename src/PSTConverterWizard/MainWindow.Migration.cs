@@ -15,7 +15,7 @@ namespace PSTConverterWizard
                 {
                     try
                     {
-                        if (cc17ca872ae6accbe51941a2160b82d18.Checked)
+                        if (chxChilkat.Checked)
                         {
                             Chilkat.Imap imap;
                             MessageBoxButtons buttons;
@@ -29,7 +29,7 @@ namespace PSTConverterWizard
                                 {
                                     buttons = System.Windows.Forms.MessageBoxButtons.OK;
                                     DialogResult result;
-                                    result = MessageBox.Show("Incorrect License" + Environment.NewLine + "Contact with sales@vendor.example to get a valid license.", c1901dd56cdbea5274fa48bf2a7f57eeb, buttons,
+                                    result = MessageBox.Show("Incorrect License" + Environment.NewLine + "Contact with sales@vendor.example to get a valid license.", messageCaption, buttons,
                                     System.Windows.Forms.MessageBoxIcon.Stop);
                                     // A failed unlock returns from the whole method, skipping
                                     // every remaining file without calling disableProcess.
@@ -40,24 +40,24 @@ namespace PSTConverterWizard
                             {
                                 buttons = MessageBoxButtons.OK;
                                 DialogResult result;
-                                result = MessageBox.Show("Incorrect License" + Environment.NewLine + "Contact with sales@vendor.example to get a valid license.", c1901dd56cdbea5274fa48bf2a7f57eeb, buttons, System.Windows.Forms.MessageBoxIcon.Stop);
+                                result = MessageBox.Show("Incorrect License" + Environment.NewLine + "Contact with sales@vendor.example to get a valid license.", messageCaption, buttons, System.Windows.Forms.MessageBoxIcon.Stop);
                                 return;
                             }
                             imap.Ssl = true;
-                            imap.Port = c2479f75b5cf656dca84a02169cee41b8;
-                            bool isToConnect = imap.Connect(c475d2682931a7c682c506b9c7fb60ed9);
+                            imap.Port = imapPort;
+                            bool isToConnect = imap.Connect(imapServer);
                             bool uConnected = true;
                             if (isToConnect == true)
                             {
-                                uConnected = imap.Login(cc23d8f504bc6c5d9e9ea7c9af32282f1, c299ab74be697e300b9b7a6da1687563a);
+                                uConnected = imap.Login(userName, userPassword);
 
                                 if (uConnected == true)
                                 {
-                                    c4532fa0894906fe511e27c8d9490f78e = imap;
+                                    chilkatSession = imap;
                                     PersonalStorage pst = null;
                                     // Checked before the file is opened, so setting this flag
                                     // stops the loop ahead of the next file without touching it.
-                                    if (c581cddba3943312733e6958d7d05eb7d)
+                                    if (stopRequested)
                                         break;
                                     string dstMbox = String.Empty;
                                     int mboxIdx = srcMboxFiles[i].ToString().LastIndexOf('\\');
@@ -73,7 +73,7 @@ namespace PSTConverterWizard
                                         // the message and ends the whole run.
                                         dstMbox = dstMbox.Substring(0, dstMbox.Length - 4); // remove .pst
                                     }
-                                    string sDestination = c2f231968649a9adc3735f3fa53e7ceee.Text.ToString();
+                                    string sDestination = txtFile.Text.ToString();
                                     String name = String.Empty;
                                     try
                                     {
@@ -86,12 +86,12 @@ namespace PSTConverterWizard
                                         uConnected = imap.CreateMailbox(sDestination);
                                         if (uConnected == false)
                                         {
-                                            sDestination = c2f231968649a9adc3735f3fa53e7ceee.Text.ToString();
+                                            sDestination = txtFile.Text.ToString();
                                             uConnected = imap.CreateMailbox(sDestination);
                                             if (uConnected == true)
                                             {
                                                 loadIMAPFolders(sDestination);
-                                                c8591a635b3d7374cbb8fb3f8afe607f7 = true;
+                                                destinationFolderChanged = true;
                                                 sDestination = sDestination + "/" + dstMbox;
                                                 uConnected = imap.CreateMailbox(sDestination);
                                             }
@@ -109,14 +109,14 @@ namespace PSTConverterWizard
                                         // These fields are assigned before ReadFolderStructure
                                         // runs, so they refer to the current session and file
                                         // while the folder tree is copied.
-                                        c4532fa0894906fe511e27c8d9490f78e = imap;
-                                        c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[i].ToString();
+                                        chilkatSession = imap;
+                                        currentSourcePath = srcMboxFiles[i].ToString();
                                         try
                                         {
                                             pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 
                                             ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
-                                                  srcMboxFiles[i].ToString(),String.Empty, cb7af40b3ee374a0eef5c52da3cecc301, null,null,null, imap);
+                                                  srcMboxFiles[i].ToString(),String.Empty, targetExchangeFolder, null,null,null, imap);
                                         }
                                         finally
                                         {
@@ -133,7 +133,7 @@ namespace PSTConverterWizard
 
                                         // When this flag is set, the loop breaks. The flag is then
                                         // handled after the loop by the rerun branch.
-                                        if (c56ff0f49b96cdb953b24dcc59ca3f76b == true)
+                                        if (rerunRequired == true)
                                             break;
                                     }
                                     else
@@ -142,22 +142,22 @@ namespace PSTConverterWizard
                                         // All three branches show the same warning. Any other
                                         // value of this field shows nothing but still stops the
                                         // run.
-                                        if (c20bd3762d36f6c257349b5df72a0e3b4 == 24 || c20bd3762d36f6c257349b5df72a0e3b4 == 25)
+                                        if (temptypeid == 24 || temptypeid == 25)
                                         {
                                             DialogResult result;
-                                            result = MessageBox.Show(c1901dd56cdbea5274fa48bf2a7f57eeb + " was unable to create '" + c2f231968649a9adc3735f3fa53e7ceee.Text.ToString() + "'",
-                                                c1901dd56cdbea5274fa48bf2a7f57eeb, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
+                                            result = MessageBox.Show(messageCaption + " was unable to create '" + txtFile.Text.ToString() + "'",
+                                                messageCaption, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
                                         }
-                                        else if (c20bd3762d36f6c257349b5df72a0e3b4 == 26)
+                                        else if (temptypeid == 26)
                                         {
                                             DialogResult result;
-                                            result = MessageBox.Show(c1901dd56cdbea5274fa48bf2a7f57eeb + " was unable to create '" + c2f231968649a9adc3735f3fa53e7ceee.Text.ToString() + "'",
-                                                c1901dd56cdbea5274fa48bf2a7f57eeb, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
+                                            result = MessageBox.Show(messageCaption + " was unable to create '" + txtFile.Text.ToString() + "'",
+                                                messageCaption, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
                                         }
-                                        else if (c20bd3762d36f6c257349b5df72a0e3b4 == 27)
+                                        else if (temptypeid == 27)
                                         {
-                                            MessageBox.Show(c1901dd56cdbea5274fa48bf2a7f57eeb + " was unable to create '" + c2f231968649a9adc3735f3fa53e7ceee.Text.ToString() + "'",
-                                                c1901dd56cdbea5274fa48bf2a7f57eeb, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
+                                            MessageBox.Show(messageCaption + " was unable to create '" + txtFile.Text.ToString() + "'",
+                                                messageCaption, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
                                         }
                                         disableProcess();
                                         return;
@@ -169,21 +169,21 @@ namespace PSTConverterWizard
                             if (isToConnect == false || uConnected == false)
                             {
                                 imap.Disconnect();
-                                MessageBox.Show(c1901dd56cdbea5274fa48bf2a7f57eeb + " was unable to log on to '" + c475d2682931a7c682c506b9c7fb60ed9 + "'",
-                                    c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+                                MessageBox.Show(messageCaption + " was unable to log on to '" + imapServer + "'",
+                                    messageCaption, MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
                                 disableProcess();
                                 return;
                             }
                         }
                         else
                         {
-                            Aspose.Email.Clients.Imap.ImapClient client = new Aspose.Email.Clients.Imap.ImapClient(c475d2682931a7c682c506b9c7fb60ed9, c2479f75b5cf656dca84a02169cee41b8, cc23d8f504bc6c5d9e9ea7c9af32282f1, c299ab74be697e300b9b7a6da1687563a);
+                            Aspose.Email.Clients.Imap.ImapClient client = new Aspose.Email.Clients.Imap.ImapClient(imapServer, imapPort, userName, userPassword);
                             // The timeout is in milliseconds, so this is 400 seconds per
                             // operation.
                             client.Timeout = 400000;
 
                             PersonalStorage pst = null;
-                            if (c581cddba3943312733e6958d7d05eb7d)
+                            if (stopRequested)
                                 break;
                             string dstMbox = String.Empty;
                             int mboxIdx = srcMboxFiles[i].ToString().LastIndexOf('\\');
@@ -192,11 +192,11 @@ namespace PSTConverterWizard
                                 dstMbox = srcMboxFiles[i].ToString().Substring(mboxIdx + 1);
                                 dstMbox = dstMbox.Substring(0, dstMbox.Length - 4); // remove .pst
                             }
-                            string sDestination = c2f231968649a9adc3735f3fa53e7ceee.Text.ToString();
+                            string sDestination = txtFile.Text.ToString();
                             String name = String.Empty;
                             try
                             {
-                                if (c8591a635b3d7374cbb8fb3f8afe607f7 == true)
+                                if (destinationFolderChanged == true)
                                     sDestination = sDestination + "/" + dstMbox;
                                 else
                                     sDestination = sDestination + "/" + dstMbox;
@@ -213,14 +213,14 @@ namespace PSTConverterWizard
                                 client.Dispose();
                                 throw;
                             }
-                            ceff009515a04560a57c831d26e2bdb6a = client;
-                            c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[i].ToString();
+                            imapSession = client;
+                            currentSourcePath = srcMboxFiles[i].ToString();
                             try
                             {
                                 pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
 
                                 ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
-                                          srcMboxFiles[i].ToString(), String.Empty, cb7af40b3ee374a0eef5c52da3cecc301, client, null,null,null);
+                                          srcMboxFiles[i].ToString(), String.Empty, targetExchangeFolder, client, null,null,null);
                             }
                             finally
                             {
@@ -235,7 +235,7 @@ namespace PSTConverterWizard
                                 catch { }
                             }
 
-                            if (c56ff0f49b96cdb953b24dcc59ca3f76b == true)
+                            if (rerunRequired == true)
                                 break;
                         }
                     }
@@ -248,36 +248,36 @@ namespace PSTConverterWizard
                 }
                 // The completion messages are shown only when the loop was not stopped by the
                 // rerun flag.
-                if (c56ff0f49b96cdb953b24dcc59ca3f76b == false)
+                if (rerunRequired == false)
                 {
                     String finishedMessage;
-                    if (c581cddba3943312733e6958d7d05eb7d)
+                    if (stopRequested)
                         finishedMessage = "Process Completed successfully.";
                     else
                         finishedMessage = "The PST has been successfully uploaded into '";
-                    string resultMailBox = c2f231968649a9adc3735f3fa53e7ceee.Text.Trim();
+                    string resultMailBox = txtFile.Text.Trim();
                     // The suffix depends on this field's value. Values other than 24–27 add
                     // nothing to the message.
-                    if (c20bd3762d36f6c257349b5df72a0e3b4 == 24)
+                    if (temptypeid == 24)
                         finishedMessage +=
                             "IMAP Mailbox: " + resultMailBox;
-                    if (c20bd3762d36f6c257349b5df72a0e3b4 == 25)
+                    if (temptypeid == 25)
                         finishedMessage +=
                             "IMAP Server Mailbox: " + resultMailBox;
-                    if (c20bd3762d36f6c257349b5df72a0e3b4 == 26)
+                    if (temptypeid == 26)
                         finishedMessage +=
                             "EWS Mailbox: " + resultMailBox;
-                    if (c20bd3762d36f6c257349b5df72a0e3b4 == 27)
+                    if (temptypeid == 27)
                         finishedMessage +=
                             "Office 365 Mailbox: " + resultMailBox;
                     disableProcess();
-                    DialogResult result = MainWindow.TopMostMessageBox.Show(finishedMessage, c1901dd56cdbea5274fa48bf2a7f57eeb);
+                    DialogResult result = MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
                     // This second notice appears only after the completion message, and only when
                     // this flag was set during the copy.
-                    if (c2108f4bd3b70abe5c7a26c262d24351c == true)
+                    if (itemsSkipped == true)
                     {
                         finishedMessage = "Some items where already uploaded.";
-                        DialogResult result1 = MainWindow.TopMostMessageBox.Show(finishedMessage, c1901dd56cdbea5274fa48bf2a7f57eeb);
+                        DialogResult result1 = MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
                     }
                 }
                 else
@@ -288,8 +288,8 @@ namespace PSTConverterWizard
                         // nested call runs the whole list again from the first file rather than
                         // resuming at the file where the loop stopped. Each re-entry adds a stack
                         // frame.
-                        c56ff0f49b96cdb953b24dcc59ca3f76b = false;
-                        c71c8ea0c93e6e43edfc2900a55b39d3c = true;
+                        rerunRequired = false;
+                        isRerun = true;
 
                         formStartImap();
                     }
@@ -316,7 +316,7 @@ namespace PSTConverterWizard
                     {
                         // Checked at the top of each iteration, so a set flag skips all remaining
                         // files.
-                        if (c581cddba3943312733e6958d7d05eb7d == true)
+                        if (stopRequested == true)
                             break;
                         PersonalStorage pst = null;
                         string ext = String.Empty;
@@ -326,38 +326,38 @@ namespace PSTConverterWizard
                             ext = srcMboxFiles[i].ToString().Substring(idx + 1);
                             // This stores the full file name, extension included, before the
                             // extension is stripped on the next line.
-                            c4e137110676d7a8a839ac2b7594a6c33 = ext;
+                            currentSourceFileName = ext;
                             // As in formStartImap, this assumes a four-character extension. For
                             // "archive.pst" it gives "archive".
                             ext = ext.Substring(0, ext.Length - 4); // remove .pst
                         }
-                        string sDestination = c2f231968649a9adc3735f3fa53e7ceee.Text.ToString() + "/" + ext;
-                        c503f197259613501e17e40ea2ccc6166 = sDestination;
+                        string sDestination = txtFile.Text.ToString() + "/" + ext;
+                        currentExchangeFolderName = sDestination;
                         Aspose.Email.Clients.Exchange.WebService.IEWSClient iClient = Client;
 
-                        String rootUri = this.c9c5562c486a74c52929759afb3457c82.RootUri;
+                        String rootUri = this.mailboxInfo.RootUri;
                         // When checked, items go into the mailbox root itself. Otherwise a folder
                         // named after the file is created under the root for each file.
-                        if (c429449bf861a568728a178cc39a5773b.Checked)
-                            cb7af40b3ee374a0eef5c52da3cecc301 = iClient.GetFolderInfo(rootUri);
+                        if (chxMailboxRoot.Checked)
+                            targetExchangeFolder = iClient.GetFolderInfo(rootUri);
                         else
-                            cb7af40b3ee374a0eef5c52da3cecc301 = iClient.CreateFolder(rootUri, sDestination);
+                            targetExchangeFolder = iClient.CreateFolder(rootUri, sDestination);
 
-                        c08df7eed6b75fdeb679db63d1f8e15f5 = srcMboxFiles[i].ToString();
+                        currentSourcePath = srcMboxFiles[i].ToString();
                         pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
                         try
                         {
                             // The IMAP clients are passed as null here. The target is given only by
                             // the folder info chosen above.
                             ReadFolderStructure(11, pst.RootFolder, pst, null, String.Empty,
-                                  srcMboxFiles[i].ToString(), String.Empty, this.cb7af40b3ee374a0eef5c52da3cecc301, null, null, null, null);
+                                  srcMboxFiles[i].ToString(), String.Empty, this.targetExchangeFolder, null, null, null, null);
                         }
                         finally
                         {
                             // Released also when the copy throws and the handler below ends the run.
                             pst.Dispose();
                         }
-                        if (c56ff0f49b96cdb953b24dcc59ca3f76b == true)
+                        if (rerunRequired == true)
                             break;
                     }
                     catch (Exception ex)
@@ -368,36 +368,36 @@ namespace PSTConverterWizard
                     }
                 }
 				// This is disposed once after all files, not per file.
-				if (this.cf43b68d2a10326f9a1d183d27e9dc744 != null)
-					this.cf43b68d2a10326f9a1d183d27e9dc744.Dispose();
+				if (this.outputPst != null)
+					this.outputPst.Dispose();
 
-                if (c56ff0f49b96cdb953b24dcc59ca3f76b == false)
+                if (rerunRequired == false)
                 {
                     string finishedMessage;
-                    if (c581cddba3943312733e6958d7d05eb7d == true)
+                    if (stopRequested == true)
                         finishedMessage = "Process Completed successfully.";
                     else
                         finishedMessage = "The PST has been successfully uploaded into '";
-                    string mailbox = c2f231968649a9adc3735f3fa53e7ceee.Text.Trim();
+                    string mailbox = txtFile.Text.Trim();
                     // When the root was used, no folder name is shown in the completion text.
-                    if (c429449bf861a568728a178cc39a5773b.Checked == true)
+                    if (chxMailboxRoot.Checked == true)
                         mailbox = String.Empty;
                     finishedMessage +=
                        "EWS Mailbox. Folder: " + mailbox;
                     disableProcess();
-                    MainWindow.TopMostMessageBox.Show(finishedMessage, c1901dd56cdbea5274fa48bf2a7f57eeb);
-                    if (c2108f4bd3b70abe5c7a26c262d24351c == true)
+                    MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
+                    if (itemsSkipped == true)
                     {
                         finishedMessage = "Some items where already uploaded.";
-                        DialogResult result1 = MainWindow.TopMostMessageBox.Show(finishedMessage, c1901dd56cdbea5274fa48bf2a7f57eeb);
+                        DialogResult result1 = MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
                     }
                 }
                 else
                 {
                     try
                     {
-                        c56ff0f49b96cdb953b24dcc59ca3f76b = false;
-                        c71c8ea0c93e6e43edfc2900a55b39d3c = true;
+                        rerunRequired = false;
+                        isRerun = true;
                         // As in formStartImap, the rerun begins again at index 0 with the flag
                         // cleared and the second flag set.
                         formStart();

@@ -4,29 +4,29 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		try{
 		// Empty or whitespace-only login or password stops the run before any network call. The
 		// message is picked by mode, and for any other mode it stays empty.
-		if (c413d601d3ada40c783e4dc6dfd452918.Text.Trim() == ""||ccffcacda766f3d7f970ac9650c58c68e.Text.Trim() == ""){message = "";
-		if (c20bd3762d36f6c257349b5df72a0e3b4 == 24){message = "Migrating Office 365 emails to Gmail Workspace requires the Gmail 'app password.'\r\nIf you have not yet set up an app password, please follow Google's instructions at:\r\n\r\n     https://support.google.com/accounts/answer/185833?hl=en\r\n\r\n";}
+		if (txtUserName.Text.Trim() == ""||txtPassword.Text.Trim() == ""){message = "";
+		if (temptypeid == 24){message = "Migrating Office 365 emails to Gmail Workspace requires the Gmail 'app password.'\r\nIf you have not yet set up an app password, please follow Google's instructions at:\r\n\r\n     https://support.google.com/accounts/answer/185833?hl=en\r\n\r\n";}
 		
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 25)
+		else if (temptypeid == 25)
 		{message = "Migrating Office 365 emails to iCloud Mail requires the iCloud 'app password.'\r\nIf you have not yet set up an app password, please follow Apple's instructions at:\r\n\r\n     https://support.apple.com/en-gb/HT204397\r\n\r\n";}
 		
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 26)
+		else if (temptypeid == 26)
 		{message = "Migrating Exchange emails to iCloud Mail requires the iCloud 'app password.'\r\nIf you have not yet set up an app password, please follow Apple's instructions at:\r\n\r\n     https://support.apple.com/en-gb/HT204397\r\n\r\n";}
 		
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 27)
+		else if (temptypeid == 27)
 		{message = "Migrating server mail to Microsoft 365 requires the Microsoft 365 username and 'app password.'\r\n\r\n";}
-		System.Windows.Forms.MessageBox.Show(message, c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();return;}
+		System.Windows.Forms.MessageBox.Show(message, messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();return;}
 		
 		Chilkat.Imap imap;bool success;
 		try{
 		// If the component fails to unlock, the method returns without calling EndMigrationMethod,
 		// unlike the other early exits.
 		imap = new Chilkat.Imap();success = imap.UnlockComponent("CHILKAT_IMAP_UNLOCK_CODE");if (!success){
-		System.Windows.Forms.MessageBox.Show("Chilkart IMAP not recognizing blank mail check", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Error);return;}}
+		System.Windows.Forms.MessageBox.Show("Chilkart IMAP not recognizing blank mail check", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);return;}}
 		catch{
-		System.Windows.Forms.MessageBox.Show("Chilkart IMAP not recognizing blank mail check", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Error);return;}
+		System.Windows.Forms.MessageBox.Show("Chilkart IMAP not recognizing blank mail check", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);return;}
 		
-		string destinationFolder = c2f231968649a9adc3735f3fa53e7ceee.Text;
+		string destinationFolder = txtFile.Text;
 		
 		try{
 		
@@ -36,20 +36,20 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		
 		// Modes 24 and 25 connect to imap.gmail.com and mode 26 to imap.mail.me.com, all on port
 		// 993 over SSL. The office365 host is used only as a suffix for login names.
-		if (c20bd3762d36f6c257349b5df72a0e3b4 == 24||c20bd3762d36f6c257349b5df72a0e3b4 == 25){O365DefaultServer = "outlook.office365.com";c475d2682931a7c682c506b9c7fb60ed9 = "imap.gmail.com";c2479f75b5cf656dca84a02169cee41b8 = 993;}
+		if (temptypeid == 24||temptypeid == 25){O365DefaultServer = "outlook.office365.com";imapServer = "imap.gmail.com";imapPort = 993;}
 		
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 26){O365DefaultServer = "outlook.office365.com";c475d2682931a7c682c506b9c7fb60ed9 = "imap.mail.me.com";c2479f75b5cf656dca84a02169cee41b8 = 993;}
+		else if (temptypeid == 26){O365DefaultServer = "outlook.office365.com";imapServer = "imap.mail.me.com";imapPort = 993;}
 		
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 27){if (cfceabc4b3c4c91722ab84be169ccd6ec.Text.Trim() == "" || cb1a04272f1b1607ce15d7a473c004e8a.Text.Trim() == ""){message = "";if (cfceabc4b3c4c91722ab84be169ccd6ec.Text.Trim() == ""){message = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(14855);}else{message = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(14912);}
-		System.Windows.Forms.MessageBox.Show(message, c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();return;}
+		else if (temptypeid == 27){if (txtServer.Text.Trim() == "" || txtPort.Text.Trim() == ""){message = "";if (txtServer.Text.Trim() == ""){message = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(14855);}else{message = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(14912);}
+		System.Windows.Forms.MessageBox.Show(message, messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();return;}
 		// Mode 27 takes its host and port from the form fields. TryParse leaves the port at 0 for
 		// non-numeric text, so a bad port shows up as a failed Connect, not as an exception here.
-		O365DefaultServer = "";c475d2682931a7c682c506b9c7fb60ed9 = cfceabc4b3c4c91722ab84be169ccd6ec.Text;int.TryParse(cb1a04272f1b1607ce15d7a473c004e8a.Text, out c2479f75b5cf656dca84a02169cee41b8);}
+		O365DefaultServer = "";imapServer = txtServer.Text;int.TryParse(txtPort.Text, out imapPort);}
 		
-		cc23d8f504bc6c5d9e9ea7c9af32282f1 = c413d601d3ada40c783e4dc6dfd452918.Text;c299ab74be697e300b9b7a6da1687563a = ccffcacda766f3d7f970ac9650c58c68e.Text;string username = cc23d8f504bc6c5d9e9ea7c9af32282f1;
+		userName = txtUserName.Text;userPassword = txtPassword.Text;string username = userName;
 		
 		// Ssl and Port must be set before Connect, because Connect uses them to open the session.
-		imap.Ssl = true;imap.Port = c2479f75b5cf656dca84a02169cee41b8;success = imap.Connect(c475d2682931a7c682c506b9c7fb60ed9);
+		imap.Ssl = true;imap.Port = imapPort;success = imap.Connect(imapServer);
 
 		bool success2 = true;
 
@@ -57,30 +57,30 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		// Connect alone still reaches the failure branch below. The session is closed straight
 		// away, whether the login passed or not, because this is only a credential check; the
 		// transfer runs later on its own thread.
-		if (success == true){success2 = imap.Login(username, c299ab74be697e300b9b7a6da1687563a);bool g = imap.Disconnect();}
+		if (success == true){success2 = imap.Login(username, userPassword);bool g = imap.Disconnect();}
 
-		if (success == false||success2 == false){if (c20bd3762d36f6c257349b5df72a0e3b4 == 24||c20bd3762d36f6c257349b5df72a0e3b4 == 25){System.Windows.Forms.MessageBox.Show("Please check not to enter header 'tags' in these fields if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
+		if (success == false||success2 == false){if (temptypeid == 24||temptypeid == 25){System.Windows.Forms.MessageBox.Show("Please check not to enter header 'tags' in these fields if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 26){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
+		else if (temptypeid == 26){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 27){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
+		else if (temptypeid == 27){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 
 		EndMigrationMethod();return;}
 		
-		cc23d8f504bc6c5d9e9ea7c9af32282f1 = username;}
+		userName = username;}
 		
-		catch (Exception){if (c20bd3762d36f6c257349b5df72a0e3b4 == 24||c20bd3762d36f6c257349b5df72a0e3b4 == 25){System.Windows.Forms.MessageBox.Show("Please check not to enter header 'tags' in these fields if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
+		catch (Exception){if (temptypeid == 24||temptypeid == 25){System.Windows.Forms.MessageBox.Show("Please check not to enter header 'tags' in these fields if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 26){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
+		else if (temptypeid == 26){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 27){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
+		else if (temptypeid == 27){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 
 		EndMigrationMethod();return;}
 		
 		MigrationStartMethod();}
 
 		catch (Exception)
-		{message = "Please enter username, password, server name, and port number properly.";System.Windows.Forms.MessageBox.Show(message, c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();}}
+		{message = "Please enter username, password, server name, and port number properly.";System.Windows.Forms.MessageBox.Show(message, messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();}}
 		
 		/// <summary>
 		/// Checks the destination account and makes sure the destination folder exists, then starts
@@ -92,21 +92,21 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		ImapClient imapClient = null;String message;
 		
 		try{
-		if (c413d601d3ada40c783e4dc6dfd452918.Text.Trim() == ""||ccffcacda766f3d7f970ac9650c58c68e.Text.Trim() == ""){message = "";
-		if (c20bd3762d36f6c257349b5df72a0e3b4 == 24)
+		if (txtUserName.Text.Trim() == ""||txtPassword.Text.Trim() == ""){message = "";
+		if (temptypeid == 24)
 		{message = "Migrating Office 365 emails to Gmail Workspace requires the Gmail 'app password.'\r\nIf you have not yet set up an app password, please follow Google's instructions at:\r\n\r\n     https://support.google.com/accounts/answer/185833?hl=en\r\n\r\n";}
 		
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 25)
+		else if (temptypeid == 25)
 		{message = "Migrating Office 365 emails to iCloud Mail requires the iCloud 'app password.'\r\nIf you have not yet set up an app password, please follow Apple's instructions at:\r\n\r\n     https://support.apple.com/en-gb/HT204397\r\n\r\n";}
 		
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 26)
+		else if (temptypeid == 26)
 		{message = "Migrating Exchange emails to iCloud Mail requires the iCloud 'app password.'\r\nIf you have not yet set up an app password, please follow Apple's instructions at:\r\n\r\n     https://support.apple.com/en-gb/HT204397\r\n\r\n";}
 		
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 27)
+		else if (temptypeid == 27)
 		{message = "Migrating server mail to Microsoft 365 requires the Microsoft 365 username and 'app password.'\r\n\r\n";}
-		System.Windows.Forms.MessageBox.Show(message, c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();return;}
+		System.Windows.Forms.MessageBox.Show(message, messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();return;}
 		
-		string destinationFolder = c2f231968649a9adc3735f3fa53e7ceee.Text;
+		string destinationFolder = txtFile.Text;
 		
 		try{
 		
@@ -114,26 +114,26 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		
 		string O365DefaultServer = "";
 		
-		if (c20bd3762d36f6c257349b5df72a0e3b4 == 24||c20bd3762d36f6c257349b5df72a0e3b4 == 25)
-		{O365DefaultServer = "outlook.office365.com";c475d2682931a7c682c506b9c7fb60ed9 = "imap.gmail.com";c2479f75b5cf656dca84a02169cee41b8 = 993;}
+		if (temptypeid == 24||temptypeid == 25)
+		{O365DefaultServer = "outlook.office365.com";imapServer = "imap.gmail.com";imapPort = 993;}
 		
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 26)
-		{O365DefaultServer = "outlook.office365.com";c475d2682931a7c682c506b9c7fb60ed9 = "imap.mail.me.com";c2479f75b5cf656dca84a02169cee41b8 = 993;}
+		else if (temptypeid == 26)
+		{O365DefaultServer = "outlook.office365.com";imapServer = "imap.mail.me.com";imapPort = 993;}
 		
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 27)
-		{if (cfceabc4b3c4c91722ab84be169ccd6ec.Text.Trim() == "" || cb1a04272f1b1607ce15d7a473c004e8a.Text.Trim() == ""){message = "";if (cfceabc4b3c4c91722ab84be169ccd6ec.Text.Trim() == ""){message = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(14855);}else{message = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(14912);}
-		System.Windows.Forms.MessageBox.Show(message, c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();return;}
-		O365DefaultServer = "";c475d2682931a7c682c506b9c7fb60ed9 = cfceabc4b3c4c91722ab84be169ccd6ec.Text;int.TryParse(cb1a04272f1b1607ce15d7a473c004e8a.Text, out c2479f75b5cf656dca84a02169cee41b8);}
+		else if (temptypeid == 27)
+		{if (txtServer.Text.Trim() == "" || txtPort.Text.Trim() == ""){message = "";if (txtServer.Text.Trim() == ""){message = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(14855);}else{message = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(14912);}
+		System.Windows.Forms.MessageBox.Show(message, messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();return;}
+		O365DefaultServer = "";imapServer = txtServer.Text;int.TryParse(txtPort.Text, out imapPort);}
 		
-		cc23d8f504bc6c5d9e9ea7c9af32282f1 = c413d601d3ada40c783e4dc6dfd452918.Text;c299ab74be697e300b9b7a6da1687563a = ccffcacda766f3d7f970ac9650c58c68e.Text;string username = cc23d8f504bc6c5d9e9ea7c9af32282f1;
+		userName = txtUserName.Text;userPassword = txtPassword.Text;string username = userName;
 		
 		// When the login name already contains the default server text it is used as typed.
 		// Otherwise that text is appended, and the appended form is what gets stored back after
 		// the check. For mode 27 the default is an empty string, so Contains always matches and
 		// the name is used unchanged.
-		if (cc23d8f504bc6c5d9e9ea7c9af32282f1.ToLower().Trim().Contains(O365DefaultServer)){imapClient = new ImapClient(c475d2682931a7c682c506b9c7fb60ed9, c2479f75b5cf656dca84a02169cee41b8, username, c299ab74be697e300b9b7a6da1687563a);}
+		if (userName.ToLower().Trim().Contains(O365DefaultServer)){imapClient = new ImapClient(imapServer, imapPort, username, userPassword);}
 		else{
-		imapClient = new ImapClient(c475d2682931a7c682c506b9c7fb60ed9, c2479f75b5cf656dca84a02169cee41b8, username + O365DefaultServer, c299ab74be697e300b9b7a6da1687563a);username = username + O365DefaultServer;}
+		imapClient = new ImapClient(imapServer, imapPort, username + O365DefaultServer, userPassword);username = username + O365DefaultServer;}
 		
 		// The inbox lookup doubles as a login check. A failure throws into the handler that
 		// retries once.
@@ -145,26 +145,26 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		try{imapClient.CreateFolder(destinationFolder);}
 		
 		catch{destinationFolder = "Migrated_" + destinationFolder;imapClient.CreateFolder(destinationFolder);
-		UpdateDestinationFolder(destinationFolder);c8591a635b3d7374cbb8fb3f8afe607f7 = true;}}
+		UpdateDestinationFolder(destinationFolder);destinationFolderChanged = true;}}
 		// Only after the folder step succeeds is the appended login name kept for the migration
 		// thread to use.
-		imapClient.Dispose();cc23d8f504bc6c5d9e9ea7c9af32282f1 = username;}
+		imapClient.Dispose();userName = username;}
 		
-		catch (Exception){try{destinationFolder = c2f231968649a9adc3735f3fa53e7ceee.Text;imapClient.Dispose();imapClient = new ImapClient(c475d2682931a7c682c506b9c7fb60ed9, c2479f75b5cf656dca84a02169cee41b8, cc23d8f504bc6c5d9e9ea7c9af32282f1, c299ab74be697e300b9b7a6da1687563a);imapClient.Timeout = 15000;imapClient.ConnectionTimeout = 15000;ImapFolderInfo inbox = imapClient.GetFolderInfo("INBOX");bool connect = imapClient.ExistFolder(destinationFolder);
+		catch (Exception){try{destinationFolder = txtFile.Text;imapClient.Dispose();imapClient = new ImapClient(imapServer, imapPort, userName, userPassword);imapClient.Timeout = 15000;imapClient.ConnectionTimeout = 15000;ImapFolderInfo inbox = imapClient.GetFolderInfo("INBOX");bool connect = imapClient.ExistFolder(destinationFolder);
 		if (!connect){
 		try{imapClient.CreateFolder(destinationFolder);}
 		catch{destinationFolder = "Migrated_" + destinationFolder;imapClient.CreateFolder(destinationFolder);
-		UpdateDestinationFolder(destinationFolder);c8591a635b3d7374cbb8fb3f8afe607f7 = true;}}
+		UpdateDestinationFolder(destinationFolder);destinationFolderChanged = true;}}
 		imapClient.Dispose();}
 		
-		catch{if (imapClient != null){imapClient.Dispose();}if (c20bd3762d36f6c257349b5df72a0e3b4 == 24||c20bd3762d36f6c257349b5df72a0e3b4 == 25){System.Windows.Forms.MessageBox.Show("Please check not to enter header 'tags' in these fields if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 26){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
-		else if (c20bd3762d36f6c257349b5df72a0e3b4 == 27){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
+		catch{if (imapClient != null){imapClient.Dispose();}if (temptypeid == 24||temptypeid == 25){System.Windows.Forms.MessageBox.Show("Please check not to enter header 'tags' in these fields if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
+		else if (temptypeid == 26){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
+		else if (temptypeid == 27){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 		EndMigrationMethod();return;}}
 		MigrationStartMethod_Second();}
 
 		catch (Exception)
-		{message = "Please enter username, password, server name, and port number properly.";System.Windows.Forms.MessageBox.Show(message, c1901dd56cdbea5274fa48bf2a7f57eeb, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();}}
+		{message = "Please enter username, password, server name, and port number properly.";System.Windows.Forms.MessageBox.Show(message, messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();}}
 		
 		/// <summary>
 		/// Must run on the UI thread because it changes controls. When called from the worker, it
@@ -172,14 +172,14 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		/// UI side.
 		/// </summary>
 		private void MigrationStartMethod()
-		{try{if (!c4c0e934099ce2d619013e3abfd25644a.InvokeRequired){
+		{try{if (!InvokeRequired){
 		
-		c8d45a284c7ce0496e968c2e3b516fe3b.Enabled = true;
+		btnStop.Enabled = true;
 		
-			c344278694f3d222d95ea0151725e7a56 = new Thread(new ThreadStart(this.RunMigration));
+			migrationThread = new Thread(new ThreadStart(this.RunMigration));
 
 		// The input fields are disabled before the thread starts so they cannot be edited mid-run.
-		if (c344278694f3d222d95ea0151725e7a56 != null){c8d45a284c7ce0496e968c2e3b516fe3b.Text = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(1874);c55b8158879bcf41c0b65487ff3dca9b5.Enabled = false;c413d601d3ada40c783e4dc6dfd452918.Enabled = false;ccffcacda766f3d7f970ac9650c58c68e.Enabled = false;cfceabc4b3c4c91722ab84be169ccd6ec.Enabled = false;cb1a04272f1b1607ce15d7a473c004e8a.Enabled = false;}c344278694f3d222d95ea0151725e7a56.Start();}
+		if (migrationThread != null){btnStop.Text = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(1874);btnMigrate.Enabled = false;txtUserName.Enabled = false;txtPassword.Enabled = false;txtServer.Enabled = false;txtPort.Enabled = false;}migrationThread.Start();}
 		
 		else{
 		MigrationStartDelegate x3 = new MigrationStartDelegate(MigrationStartMethod);object obj = this.Invoke(x3);}}
@@ -190,13 +190,13 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		/// Same as MigrationStartMethod, reached from GmailOption. Both start RunMigration.
 		/// </summary>
 		private void MigrationStartMethod_Second()
-		{try{if (!c4c0e934099ce2d619013e3abfd25644a.InvokeRequired){
+		{try{if (!InvokeRequired){
 		
-		c8d45a284c7ce0496e968c2e3b516fe3b.Enabled = true;
+		btnStop.Enabled = true;
 		
-			c344278694f3d222d95ea0151725e7a56 = new Thread(new ThreadStart(this.RunMigration));
+			migrationThread = new Thread(new ThreadStart(this.RunMigration));
 
-		if (c344278694f3d222d95ea0151725e7a56 != null){c8d45a284c7ce0496e968c2e3b516fe3b.Text = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(1874);c55b8158879bcf41c0b65487ff3dca9b5.Enabled = false;c413d601d3ada40c783e4dc6dfd452918.Enabled = false;ccffcacda766f3d7f970ac9650c58c68e.Enabled = false;cfceabc4b3c4c91722ab84be169ccd6ec.Enabled = false;cb1a04272f1b1607ce15d7a473c004e8a.Enabled = false;}c344278694f3d222d95ea0151725e7a56.Start();}
+		if (migrationThread != null){btnStop.Text = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(1874);btnMigrate.Enabled = false;txtUserName.Enabled = false;txtPassword.Enabled = false;txtServer.Enabled = false;txtPort.Enabled = false;}migrationThread.Start();}
 		
 		else{
 		MigrationStartDelegate_Second x3 = new MigrationStartDelegate_Second(MigrationStartMethod_Second);this.Invoke(x3);}}
@@ -211,7 +211,7 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		/// </summary>
 		private void MigrationWorker_DoWork(object sender, DoWorkEventArgs e)
 		{
-		try{if (c20bd3762d36f6c257349b5df72a0e3b4 == 24||c20bd3762d36f6c257349b5df72a0e3b4 == 25||c20bd3762d36f6c257349b5df72a0e3b4 == 26||c20bd3762d36f6c257349b5df72a0e3b4 == 27){if (!cc17ca872ae6accbe51941a2160b82d18.Checked){GmailOption();}else{IMAPOption();}}else{Office365Option();}}
+		try{if (temptypeid == 24||temptypeid == 25||temptypeid == 26||temptypeid == 27){if (!chxChilkat.Checked){GmailOption();}else{IMAPOption();}}else{Office365Option();}}
 		catch{}}
 		
 		private void GetPath(object sender, System.EventArgs e)
@@ -220,12 +220,12 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		// The stamp uses a 12-hour clock with an AM/PM marker, for example
 		// "2024.03.05.PM.02.07.09", so folder names stay unique to the second. Mode 19 keeps the
 		// chosen folder as is. Other folder modes create a new timestamped subfolder under it.
-		if (c20bd3762d36f6c257349b5df72a0e3b4 != 4 && c20bd3762d36f6c257349b5df72a0e3b4 != 16){if (c57b5d5e68355f2ef2001f325a6876197.ShowDialog() == DialogResult.OK){DateTime oDate1 = DateTime.Now;str1 = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");path = c57b5d5e68355f2ef2001f325a6876197.SelectedPath;if (c20bd3762d36f6c257349b5df72a0e3b4 != 19){path = path + "\\converted_file_" + str1;info = Directory.CreateDirectory(path);}else{c5fdd7d5ae571352222d098a36d235b69 = path;}c2f231968649a9adc3735f3fa53e7ceee.Text = path;c980a81ed9b2bb7dfc5791c1d2321d91f = "\\converted_file_";}}else{if (c20bd3762d36f6c257349b5df72a0e3b4 == 4){DateTime oDate1 = DateTime.Now;str1 = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");
+		if (temptypeid != 4 && temptypeid != 16){if (folderBrowserDialog.ShowDialog() == DialogResult.OK){DateTime oDate1 = DateTime.Now;str1 = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");path = folderBrowserDialog.SelectedPath;if (temptypeid != 19){path = path + "\\converted_file_" + str1;info = Directory.CreateDirectory(path);}else{selectedFolderPath = path;}txtFile.Text = path;outputFolderPrefix = "\\converted_file_";}}else{if (temptypeid == 4){DateTime oDate1 = DateTime.Now;str1 = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");
 		// Mode 4 picks a single output file. The suggested name is put back after the dialog
 		// closes so the next pick starts from a fresh default.
-		string str2 = @"\converted_file_" + str1;cf7d03fcf624241a2beed5d7af3297972.FileName = str2;if (cf7d03fcf624241a2beed5d7af3297972.ShowDialog() == DialogResult.OK){c2f231968649a9adc3735f3fa53e7ceee.Text = cf7d03fcf624241a2beed5d7af3297972.FileName;cf7d03fcf624241a2beed5d7af3297972.FileName = str2;c980a81ed9b2bb7dfc5791c1d2321d91f = "";}}else{if (c20bd3762d36f6c257349b5df72a0e3b4 == 16){DateTime oDate1 = DateTime.Now;str1 = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");
+		string str2 = @"\converted_file_" + str1;browserDialog.FileName = str2;if (browserDialog.ShowDialog() == DialogResult.OK){txtFile.Text = browserDialog.FileName;browserDialog.FileName = str2;outputFolderPrefix = "";}}else{if (temptypeid == 16){DateTime oDate1 = DateTime.Now;str1 = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");
 		// Mode 16 limits the save dialog to .pst files.
-		string str2 = @"\converted_file_" + str1;cf7d03fcf624241a2beed5d7af3297972.FileName = str2;cf7d03fcf624241a2beed5d7af3297972.Filter = "Pst files (*.pst)|*.pst";if (cf7d03fcf624241a2beed5d7af3297972.ShowDialog() == DialogResult.OK){c2f231968649a9adc3735f3fa53e7ceee.Text = cf7d03fcf624241a2beed5d7af3297972.FileName;c980a81ed9b2bb7dfc5791c1d2321d91f = "";}}}}
+		string str2 = @"\converted_file_" + str1;browserDialog.FileName = str2;browserDialog.Filter = "Pst files (*.pst)|*.pst";if (browserDialog.ShowDialog() == DialogResult.OK){txtFile.Text = browserDialog.FileName;outputFolderPrefix = "";}}}}
 		}
 		delegate void MigrationStartDelegate();delegate void MigrationStartDelegate_Second();
 		}

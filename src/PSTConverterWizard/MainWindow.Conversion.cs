@@ -10,9 +10,9 @@ namespace PSTConverterWizard
 {
     public partial class MainWindow : Form
     {
-        private const int FFILE_SIZE_LIMIT = 0;
-        private const int FFILE_SIZE_LIMIT1 = 1;
-        private const int FFILE_SIZE_LIMIT2 = 2;
+        private const int SPLIT_SIZE_2GB = 0;
+        private const int SPLIT_SIZE_5GB = 1;
+        private const int SPLIT_SIZE_10GB = 2;
         /// <summary>
         /// Starts a new numbered output file once the current one passes the chosen size limit. It
         /// then rebuilds the path of the folder being copied inside the new file, so that writing
@@ -32,19 +32,19 @@ namespace PSTConverterWizard
 
                 switch (cbSplit.SelectedIndex)
                 {
-                    case FFILE_SIZE_LIMIT:
+                    case SPLIT_SIZE_2GB:
                         {
                             // 2147483648 bytes = 2 GiB.
                             fLimitSize = 2147483648;
                             break;
                         }
-                    case FFILE_SIZE_LIMIT1:
+                    case SPLIT_SIZE_5GB:
                         {
                             // 5368709120 bytes = 5 GiB.
                             fLimitSize = 5368709120;
                             break;
                         }
-                    case FFILE_SIZE_LIMIT2:
+                    case SPLIT_SIZE_10GB:
                         {
                             // 10737418240 bytes = 10 GiB.
                             fLimitSize = 10737418240;
@@ -89,15 +89,15 @@ namespace PSTConverterWizard
                                 // the layout of the first output file.
                                 strFolder = strFolder.Substring(0, strFolder.Length - 4);
                             }
-                            string destinationPSTPath_Write = outputDisplayName + "_" + splitCounter.ToString();
-                            currentDisplayName = destinationPSTPath_Write;
+                            string strDisplayName = outputDisplayName + "_" + splitCounter.ToString();
+                            currentDisplayName = strDisplayName;
 
                             // The new file's display name has the same "_N" suffix as its file
                             // name. GetFolderFromPath then finds the file's root through "\\" plus
                             // that display name.
-                            rdoNewPstStore = RdoSession.Stores.AddPSTStore(strNewPst, 1, destinationPSTPath_Write); //Adding PST file to store
+                            rdoNewPstStore = RdoSession.Stores.AddPSTStore(strNewPst, 1, strDisplayName); //Adding PST file to store
 
-                            string strPath = "\\\\" + destinationPSTPath_Write;
+                            string strPath = "\\\\" + strDisplayName;
                             RdoFolder = RdoSession.GetFolderFromPath(strPath);
 
                             //Create subfolder with new PST
@@ -334,12 +334,12 @@ namespace PSTConverterWizard
             }
         }
         /// <summary>
-        /// Converts every file in srcMboxFiles. The output goes either into one shared output file,
+        /// Converts every file in srcPstFiles. The output goes either into one shared output file,
         /// with a top folder per source, or into one output file per source, depending on the
         /// checkbox. Writing goes through either Redemption or Aspose.Email. Each source file is
         /// handled in its own try, so one failing file does not stop the rest.
         /// </summary>
-        private void ConvertMBoxFilesLaptop()
+        private void ConvertPstFiles()
         {
             try
             {
@@ -401,7 +401,7 @@ namespace PSTConverterWizard
                     }
                 }
 
-                for (int index = 0; index < srcMboxFiles.Count; index++)
+                for (int index = 0; index < srcPstFiles.Count; index++)
                 {
                     try
                     {
@@ -411,10 +411,10 @@ namespace PSTConverterWizard
 
                         PersonalStorage sourceStorage = null;
                         string strFolder = string.Empty;
-                        int lastIndex_SourceFile = srcMboxFiles[index].ToString().LastIndexOf('\\');
+                        int lastIndex_SourceFile = srcPstFiles[index].ToString().LastIndexOf('\\');
                         if (lastIndex_SourceFile != -1)
                         {
-                            strFolder = srcMboxFiles[index].ToString().Substring(lastIndex_SourceFile + 1);
+                            strFolder = srcPstFiles[index].ToString().Substring(lastIndex_SourceFile + 1);
                             // The source file name minus its folder and its last four characters
                             // names the top folder or the file suffix. For example,
                             // "C:\in\arch.pst" gives "arch".
@@ -517,11 +517,11 @@ namespace PSTConverterWizard
 
                         // The current source path is kept for CheckPstSize, which needs it to name
                         // the top folder in a split file.
-                        currentSourcePath = srcMboxFiles[index].ToString();
-                        sourceStorage = PersonalStorage.FromFile(srcMboxFiles[index].ToString());
+                        currentSourcePath = srcPstFiles[index].ToString();
+                        sourceStorage = PersonalStorage.FromFile(srcPstFiles[index].ToString());
                         try
                         {
-                            ReadFolderStructure(0, sourceStorage.RootFolder, sourceStorage, folderInfo_Write, "", srcMboxFiles[index].ToString(), "", null, null, rdoFolder, rdoSession, null);
+                            ReadFolderStructure(0, sourceStorage.RootFolder, sourceStorage, folderInfo_Write, "", srcPstFiles[index].ToString(), "", null, null, rdoFolder, rdoSession, null);
                         }
                         finally
                         {
@@ -542,7 +542,7 @@ namespace PSTConverterWizard
                         // The file is skipped: it is logged, and the run's end says that some
                         // items could not be converted.
                         itemsSkipped = true;
-                        WriteLogs("Skipped " + srcMboxFiles[index].ToString() + ": " + Exe.Message);
+                        WriteLogs("Skipped " + srcPstFiles[index].ToString() + ": " + Exe.Message);
                     }
                 }
 
@@ -616,7 +616,7 @@ namespace PSTConverterWizard
                         // The partial output is deleted before converting again from the start.
                         // Only the path held in this field is removed.
                         File.Delete(outputPstPath);
-                        ConvertMBoxFilesLaptop();
+                        ConvertPstFiles();
                     }
                     catch (System.Exception Exe)
                     {

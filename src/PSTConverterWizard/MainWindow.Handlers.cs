@@ -390,10 +390,10 @@ namespace PSTConverterWizard
                     browserMode = "outlook";
                     var formatdir = DateTime.Now;
                     var timenow = formatdir.ToString(@"dd-MM-yyyy");
-                    var vCardname = @"\Backup_of_Outlook_Profile_" + timenow;
-                    browserDialog.FileName = vCardname;
+                    var backupName = @"\Backup_of_Outlook_Profile_" + timenow;
+                    browserDialog.FileName = backupName;
                     browserDialog.Filter = "NSF Files|*.nsf";
-                    txtFile.Text = txtFile.Text + @"\" + vCardname + ".pst";
+                    txtFile.Text = txtFile.Text + @"\" + backupName + ".pst";
                     btnSourceBrowse.Enabled = false;
                 }
                 else

@@ -41,9 +41,9 @@ namespace PSTConverterWizard
 
         private void btnConvert_Click(object sender, EventArgs e)
         {
-            srcMboxFiles = CheckedSourceFiles();
+            srcPstFiles = CheckedSourceFiles();
             itemsSkipped = false;
-            ConvertMBoxFilesLaptop();
+            ConvertPstFiles();
         }
 
         private void btnMigrate_Click(object sender, EventArgs e)
@@ -51,7 +51,7 @@ namespace PSTConverterWizard
             // A click while a migration runs starts nothing; the running one ends as before.
             if (MigrationWorker.IsBusy)
                 return;
-            srcMboxFiles = CheckedSourceFiles();
+            srcPstFiles = CheckedSourceFiles();
             itemsSkipped = false;
             MigrationWorker.RunWorkerAsync();
         }
@@ -105,7 +105,7 @@ namespace PSTConverterWizard
             if (temptypeid >= 24 && temptypeid <= 27)
                 formStartImap();
             else
-                formStart();
+                formStartEws();
         }
 
         /// <summary>Signs in to Exchange / Office 365 through EWS and starts the migration thread.</summary>

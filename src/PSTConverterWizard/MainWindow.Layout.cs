@@ -36,7 +36,7 @@ namespace PSTConverterWizard
         private string strSourceDirectory = "";
         private string strInstallationPath;
         private bool profileFound, reStart;
-        private List<string> srcMboxFiles = new List<string>();
+        private List<string> srcPstFiles = new List<string>();
         private string imapServer;
         private int imapPort;
         private string userName, userPassword;

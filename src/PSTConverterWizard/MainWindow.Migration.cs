@@ -11,7 +11,7 @@ namespace PSTConverterWizard
 		{
 			try
 			{
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < srcPstFiles.Count; i++)
                 {
                     try
                     {
@@ -60,12 +60,12 @@ namespace PSTConverterWizard
                                     if (stopRequested)
                                         break;
                                     string dstMbox = String.Empty;
-                                    int mboxIdx = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                                    int mboxIdx = srcPstFiles[i].ToString().LastIndexOf('\\');
                                     // Without a backslash in the path, dstMbox stays empty and the
                                     // target becomes the entered folder followed by "/".
                                     if (mboxIdx != -1)
                                     {
-                                        dstMbox = srcMboxFiles[i].ToString().Substring(mboxIdx + 1);
+                                        dstMbox = srcPstFiles[i].ToString().Substring(mboxIdx + 1);
                                         // This assumes a four-character extension. For
                                         // "C:\mail\archive.pst" the name is "archive.pst", which
                                         // becomes "archive". A file name shorter than four
@@ -110,13 +110,13 @@ namespace PSTConverterWizard
                                         // runs, so they refer to the current session and file
                                         // while the folder tree is copied.
                                         chilkatSession = imap;
-                                        currentSourcePath = srcMboxFiles[i].ToString();
+                                        currentSourcePath = srcPstFiles[i].ToString();
                                         try
                                         {
-                                            pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                                            pst = PersonalStorage.FromFile(srcPstFiles[i].ToString());
 
                                             ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
-                                                  srcMboxFiles[i].ToString(),String.Empty, targetExchangeFolder, null,null,null, imap);
+                                                  srcPstFiles[i].ToString(),String.Empty, targetExchangeFolder, null,null,null, imap);
                                         }
                                         finally
                                         {
@@ -186,10 +186,10 @@ namespace PSTConverterWizard
                             if (stopRequested)
                                 break;
                             string dstMbox = String.Empty;
-                            int mboxIdx = srcMboxFiles[i].ToString().LastIndexOf('\\');
+                            int mboxIdx = srcPstFiles[i].ToString().LastIndexOf('\\');
                             if (mboxIdx != -1)
                             {
-                                dstMbox = srcMboxFiles[i].ToString().Substring(mboxIdx + 1);
+                                dstMbox = srcPstFiles[i].ToString().Substring(mboxIdx + 1);
                                 dstMbox = dstMbox.Substring(0, dstMbox.Length - 4); // remove .pst
                             }
                             string sDestination = txtFile.Text.ToString();
@@ -214,13 +214,13 @@ namespace PSTConverterWizard
                                 throw;
                             }
                             imapSession = client;
-                            currentSourcePath = srcMboxFiles[i].ToString();
+                            currentSourcePath = srcPstFiles[i].ToString();
                             try
                             {
-                                pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                                pst = PersonalStorage.FromFile(srcPstFiles[i].ToString());
 
                                 ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
-                                          srcMboxFiles[i].ToString(), String.Empty, targetExchangeFolder, client, null,null,null);
+                                          srcPstFiles[i].ToString(), String.Empty, targetExchangeFolder, client, null,null,null);
                             }
                             finally
                             {
@@ -306,11 +306,11 @@ namespace PSTConverterWizard
 			}
         }
 
-		private void formStart()
+		private void formStartEws()
 		{
             try
             {
-                for (int i = 0; i < srcMboxFiles.Count; i++)
+                for (int i = 0; i < srcPstFiles.Count; i++)
                 {
                     try
                     {
@@ -319,19 +319,19 @@ namespace PSTConverterWizard
                         if (stopRequested == true)
                             break;
                         PersonalStorage pst = null;
-                        string ext = String.Empty;
-                        int idx = srcMboxFiles[i].ToString().LastIndexOf('\\');
-                        if (idx != -1)
+                        string sourceName = String.Empty;
+                        int nameIndex = srcPstFiles[i].ToString().LastIndexOf('\\');
+                        if (nameIndex != -1)
                         {
-                            ext = srcMboxFiles[i].ToString().Substring(idx + 1);
+                            sourceName = srcPstFiles[i].ToString().Substring(nameIndex + 1);
                             // This stores the full file name, extension included, before the
                             // extension is stripped on the next line.
-                            currentSourceFileName = ext;
+                            currentSourceFileName = sourceName;
                             // As in formStartImap, this assumes a four-character extension. For
                             // "archive.pst" it gives "archive".
-                            ext = ext.Substring(0, ext.Length - 4); // remove .pst
+                            sourceName = sourceName.Substring(0, sourceName.Length - 4); // remove .pst
                         }
-                        string sDestination = txtFile.Text.ToString() + "/" + ext;
+                        string sDestination = txtFile.Text.ToString() + "/" + sourceName;
                         currentExchangeFolderName = sDestination;
                         Aspose.Email.Clients.Exchange.WebService.IEWSClient iClient = Client;
 
@@ -343,14 +343,14 @@ namespace PSTConverterWizard
                         else
                             targetExchangeFolder = iClient.CreateFolder(rootUri, sDestination);
 
-                        currentSourcePath = srcMboxFiles[i].ToString();
-                        pst = PersonalStorage.FromFile(srcMboxFiles[i].ToString());
+                        currentSourcePath = srcPstFiles[i].ToString();
+                        pst = PersonalStorage.FromFile(srcPstFiles[i].ToString());
                         try
                         {
                             // The IMAP clients are passed as null here. The target is given only by
                             // the folder info chosen above.
                             ReadFolderStructure(11, pst.RootFolder, pst, null, String.Empty,
-                                  srcMboxFiles[i].ToString(), String.Empty, this.targetExchangeFolder, null, null, null, null);
+                                  srcPstFiles[i].ToString(), String.Empty, this.targetExchangeFolder, null, null, null, null);
                         }
                         finally
                         {
@@ -400,7 +400,7 @@ namespace PSTConverterWizard
                         isRerun = true;
                         // As in formStartImap, the rerun begins again at index 0 with the flag
                         // cleared and the second flag set.
-                        formStart();
+                        formStartEws();
                     }
                     catch
                     {
@@ -416,7 +416,7 @@ namespace PSTConverterWizard
 		}
 
 
-		public static void Registar_Dlls(string filePath)
+		public static void RegisterDll(string filePath)
 		{
 			try
 			{
@@ -461,14 +461,14 @@ namespace PSTConverterWizard
 			{
 				// Plain concatenation, so strInstallationPath must end with a path separator for
 				// the folder name to be appended correctly.
-				string sAspose = strInstallationPath + "ADDITIONAL";
-				string sDll=sAspose + "\\mapisync.dll";
+				string sAdditionalFolder = strInstallationPath + "ADDITIONAL";
+				string sDll=sAdditionalFolder + "\\mapisync.dll";
 
                 // Registration is attempted only when the file exists. Otherwise the failure
                 // passes silently.
                 if (System.IO.File.Exists(sDll))
                 {
-                    Registar_Dlls(sDll);
+                    RegisterDll(sDll);
                 }
 			}
 		}

@@ -1,4 +1,4 @@
-using System;using System.ComponentModel;using System.Windows.Forms;using System.IO;using System.Threading;using Aspose.Email.Clients.Imap;namespace PSTConverterWizard{public partial class MainWindow : Form{public void IMAPOption()
+using System;using System.ComponentModel;using System.Windows.Forms;using System.IO;using System.Threading;using Aspose.Email.Clients.Imap;namespace PSTConverterWizard{public partial class MainWindow : Form{public void ChilkatImapOption()
 		{
 		String message;
 		try{
@@ -87,7 +87,7 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		/// the migration thread. For every exit other than a successful start, EndMigrationMethod
 		/// is called.
 		/// </summary>
-		public void GmailOption()
+		public void AsposeImapOption()
 		{
 		ImapClient imapClient = null;String message;
 		
@@ -187,7 +187,7 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		catch{EndMigrationMethod();}}
 		
 		/// <summary>
-		/// Same as MigrationStartMethod, reached from GmailOption. Both start RunMigration.
+		/// Same as MigrationStartMethod, reached from AsposeImapOption. Both start RunMigration.
 		/// </summary>
 		private void MigrationStartMethod_Second()
 		{try{if (!InvokeRequired){
@@ -211,21 +211,21 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		/// </summary>
 		private void MigrationWorker_DoWork(object sender, DoWorkEventArgs e)
 		{
-		try{if (temptypeid == 24||temptypeid == 25||temptypeid == 26||temptypeid == 27){if (!chxChilkat.Checked){GmailOption();}else{IMAPOption();}}else{Office365Option();}}
+		try{if (temptypeid == 24||temptypeid == 25||temptypeid == 26||temptypeid == 27){if (!chxChilkat.Checked){AsposeImapOption();}else{ChilkatImapOption();}}else{Office365Option();}}
 		catch{}}
 		
 		private void GetPath(object sender, System.EventArgs e)
 		{
-		string str1, path;DirectoryInfo info;
+		string stamp, path;DirectoryInfo info;
 		// The stamp uses a 12-hour clock with an AM/PM marker, for example
 		// "2024.03.05.PM.02.07.09", so folder names stay unique to the second. Mode 19 keeps the
 		// chosen folder as is. Other folder modes create a new timestamped subfolder under it.
-		if (temptypeid != 4 && temptypeid != 16){if (folderBrowserDialog.ShowDialog() == DialogResult.OK){DateTime oDate1 = DateTime.Now;str1 = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");path = folderBrowserDialog.SelectedPath;if (temptypeid != 19){path = path + "\\converted_file_" + str1;info = Directory.CreateDirectory(path);}else{selectedFolderPath = path;}txtFile.Text = path;outputFolderPrefix = "\\converted_file_";}}else{if (temptypeid == 4){DateTime oDate1 = DateTime.Now;str1 = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");
+		if (temptypeid != 4 && temptypeid != 16){if (folderBrowserDialog.ShowDialog() == DialogResult.OK){DateTime oDate1 = DateTime.Now;stamp = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");path = folderBrowserDialog.SelectedPath;if (temptypeid != 19){path = path + "\\converted_file_" + stamp;info = Directory.CreateDirectory(path);}else{selectedFolderPath = path;}txtFile.Text = path;outputFolderPrefix = "\\converted_file_";}}else{if (temptypeid == 4){DateTime oDate1 = DateTime.Now;stamp = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");
 		// Mode 4 picks a single output file. The suggested name is put back after the dialog
 		// closes so the next pick starts from a fresh default.
-		string str2 = @"\converted_file_" + str1;browserDialog.FileName = str2;if (browserDialog.ShowDialog() == DialogResult.OK){txtFile.Text = browserDialog.FileName;browserDialog.FileName = str2;outputFolderPrefix = "";}}else{if (temptypeid == 16){DateTime oDate1 = DateTime.Now;str1 = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");
+		string suggestedName = @"\converted_file_" + stamp;browserDialog.FileName = suggestedName;if (browserDialog.ShowDialog() == DialogResult.OK){txtFile.Text = browserDialog.FileName;browserDialog.FileName = suggestedName;outputFolderPrefix = "";}}else{if (temptypeid == 16){DateTime oDate1 = DateTime.Now;stamp = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");
 		// Mode 16 limits the save dialog to .pst files.
-		string str2 = @"\converted_file_" + str1;browserDialog.FileName = str2;browserDialog.Filter = "Pst files (*.pst)|*.pst";if (browserDialog.ShowDialog() == DialogResult.OK){txtFile.Text = browserDialog.FileName;outputFolderPrefix = "";}}}}
+		string suggestedName = @"\converted_file_" + stamp;browserDialog.FileName = suggestedName;browserDialog.Filter = "Pst files (*.pst)|*.pst";if (browserDialog.ShowDialog() == DialogResult.OK){txtFile.Text = browserDialog.FileName;outputFolderPrefix = "";}}}}
 		}
 		delegate void MigrationStartDelegate();delegate void MigrationStartDelegate_Second();
 		}

@@ -83,8 +83,6 @@ namespace PSTConverterWizard
             stopRequested = rerunRequired = isRerun = destinationFolderChanged = false;
         }
 
-        private void disableProcess() => EndMigrationMethod();
-
         private void UpdateDestinationFolder(string name)
         {
             if (InvokeRequired)
@@ -137,11 +135,6 @@ namespace PSTConverterWizard
         private void loadIMAPFolders(string folder)
         {
             chilkatSession.ListMailboxes(folder, "*");
-        }
-
-        private void PrepareRedemptionSession()
-        {
-            mapicheck();
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace PSTConverterWizard
                                     result = MessageBox.Show("Incorrect License" + Environment.NewLine + "Contact with sales@vendor.example to get a valid license.", messageCaption, buttons,
                                     System.Windows.Forms.MessageBoxIcon.Stop);
                                     // A failed unlock returns from the whole method, skipping
-                                    // every remaining file without calling disableProcess.
+                                    // every remaining file without calling EndMigrationMethod.
                                     return;
                                 }
                             }
@@ -159,7 +159,7 @@ namespace PSTConverterWizard
                                             MessageBox.Show(messageCaption + " was unable to create '" + txtFile.Text.ToString() + "'",
                                                 messageCaption, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
                                         }
-                                        disableProcess();
+                                        EndMigrationMethod();
                                         return;
                                     }
                                 }
@@ -171,7 +171,7 @@ namespace PSTConverterWizard
                                 imap.Disconnect();
                                 MessageBox.Show(messageCaption + " was unable to log on to '" + imapServer + "'",
                                     messageCaption, MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Warning);
-                                disableProcess();
+                                EndMigrationMethod();
                                 return;
                             }
                         }
@@ -242,7 +242,7 @@ namespace PSTConverterWizard
                     catch (Exception ex)
                     {
                         MessageBox.Show(ex.Message);
-                        disableProcess();
+                        EndMigrationMethod();
                         return;
                     }
                 }
@@ -270,7 +270,7 @@ namespace PSTConverterWizard
                     if (temptypeid == 27)
                         finishedMessage +=
                             "Office 365 Mailbox: " + resultMailBox;
-                    disableProcess();
+                    EndMigrationMethod();
                     DialogResult result = MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
                     // This second notice appears only after the completion message, and only when
                     // this flag was set during the copy.
@@ -295,14 +295,14 @@ namespace PSTConverterWizard
                     }
                     catch
                     {
-                        disableProcess();
+                        EndMigrationMethod();
                     }
                 }
 			}
 			catch (Exception ex)
 			{
 				MessageBox.Show(ex.Message);
-                disableProcess();
+                EndMigrationMethod();
 			}
         }
 
@@ -363,7 +363,7 @@ namespace PSTConverterWizard
                     catch (Exception ex)
                     {
                         MessageBox.Show(ex.Message);
-                        disableProcess();
+                        EndMigrationMethod();
                         return;
                     }
                 }
@@ -384,7 +384,7 @@ namespace PSTConverterWizard
                         mailbox = String.Empty;
                     finishedMessage +=
                        "EWS Mailbox. Folder: " + mailbox;
-                    disableProcess();
+                    EndMigrationMethod();
                     MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
                     if (itemsSkipped == true)
                     {
@@ -404,14 +404,14 @@ namespace PSTConverterWizard
                     }
                     catch
                     {
-                        disableProcess();
+                        EndMigrationMethod();
                     }
                 }
 			}
 			catch (Exception ex)
 			{
 				MessageBox.Show(ex.Message);
-                disableProcess();
+                EndMigrationMethod();
             }
 		}
 
@@ -442,7 +442,7 @@ namespace PSTConverterWizard
 				MessageBox.Show(exc.Message);
 			}
 		}
-		private void mapicheck()
+		private void PrepareRedemptionSession()
 		{
 			try
 			{

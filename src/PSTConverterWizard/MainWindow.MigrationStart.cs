@@ -161,7 +161,7 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		else if (temptypeid == 26){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 		else if (temptypeid == 27){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 		EndMigrationMethod();return;}}
-		MigrationStartMethod_Second();}
+		MigrationStartMethod();}
 
 		catch (Exception)
 		{message = "Please enter username, password, server name, and port number properly.";System.Windows.Forms.MessageBox.Show(message, messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();}}
@@ -183,23 +183,6 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		
 		else{
 		MigrationStartDelegate x3 = new MigrationStartDelegate(MigrationStartMethod);object obj = this.Invoke(x3);}}
-
-		catch{EndMigrationMethod();}}
-		
-		/// <summary>
-		/// Same as MigrationStartMethod, reached from AsposeImapOption. Both start RunMigration.
-		/// </summary>
-		private void MigrationStartMethod_Second()
-		{try{if (!InvokeRequired){
-		
-		btnStop.Enabled = true;
-		
-			migrationThread = new Thread(new ThreadStart(this.RunMigration));
-
-		if (migrationThread != null){btnStop.Text = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(1874);btnMigrate.Enabled = false;txtUserName.Enabled = false;txtPassword.Enabled = false;txtServer.Enabled = false;txtPort.Enabled = false;}migrationThread.Start();}
-		
-		else{
-		MigrationStartDelegate_Second x3 = new MigrationStartDelegate_Second(MigrationStartMethod_Second);this.Invoke(x3);}}
 
 		catch{EndMigrationMethod();}}
 		
@@ -227,6 +210,6 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		// Mode 16 limits the save dialog to .pst files.
 		string suggestedName = @"\converted_file_" + stamp;browserDialog.FileName = suggestedName;browserDialog.Filter = "Pst files (*.pst)|*.pst";if (browserDialog.ShowDialog() == DialogResult.OK){txtFile.Text = browserDialog.FileName;outputFolderPrefix = "";}}}}
 		}
-		delegate void MigrationStartDelegate();delegate void MigrationStartDelegate_Second();
+		delegate void MigrationStartDelegate();
 		}
 		}

@@ -62,8 +62,6 @@ namespace PSTConverterWizard
                     // name. It only ever grows, so each split gets a higher number.
                     splitCounter++;
 
-                    RDOPstStore rdoNewPstStore = null;
-
                     if (chxRedemption.Checked)
                     {
                         try
@@ -95,7 +93,7 @@ namespace PSTConverterWizard
                             // The new file's display name has the same "_N" suffix as its file
                             // name. GetFolderFromPath then finds the file's root through "\\" plus
                             // that display name.
-                            rdoNewPstStore = RdoSession.Stores.AddPSTStore(strNewPst, 1, strDisplayName); //Adding PST file to store
+                            RdoSession.Stores.AddPSTStore(strNewPst, 1, strDisplayName); //Adding PST file to store
 
                             string strPath = "\\\\" + strDisplayName;
                             RdoFolder = RdoSession.GetFolderFromPath(strPath);
@@ -150,7 +148,7 @@ namespace PSTConverterWizard
                                                 RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderInbox);
                                             else if (contentFolder.ToLower().EndsWith("deleted items"))
                                                 RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderDeletedItems);
-                                            else if ((contentFolder.ToLower().EndsWith("drafts")))
+                                            else if (contentFolder.ToLower().EndsWith("drafts"))
                                                 RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderDrafts);
                                             else if (contentFolder.ToLower().EndsWith("unsent items"))
                                                 RdoFolder = RdoFolder.Folders.Add(contentFolder, rdoDefaultFolders.olFolderOutbox);
@@ -199,7 +197,7 @@ namespace PSTConverterWizard
                                                 RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderInbox);
                                             else if (contentFolder.ToLower().EndsWith("deleted items"))
                                                 RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderDeletedItems);
-                                            else if ((contentFolder.ToLower().EndsWith("drafts")))
+                                            else if (contentFolder.ToLower().EndsWith("drafts"))
                                                 RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderDrafts);
                                             else if (contentFolder.ToLower().EndsWith("unsent items"))
                                                 RdoFolder = RdoFolder.Folders.Add(remainingPath, rdoDefaultFolders.olFolderOutbox);
@@ -254,7 +252,7 @@ namespace PSTConverterWizard
                         {
                             // If this add fails, folderInfo_Write keeps the folder that was passed
                             // in, and the path below is rebuilt from there.
-                            folderInfo_Write = (outputPst.RootFolder.AddSubFolder(strFolder));
+                            folderInfo_Write = outputPst.RootFolder.AddSubFolder(strFolder);
                             splitTopFolder = folderInfo_Write;
                         }
                         catch
@@ -364,7 +362,6 @@ namespace PSTConverterWizard
                     }
                 }
 
-                RDOPstStore rdoPstStore = null;
                 RDOFolder rdoFolder = null;
                 RDOFolder rdoRootFolder = null;
 
@@ -380,7 +377,7 @@ namespace PSTConverterWizard
                             currentOutputPstPath = outputPstPath;
                             outputDisplayName = browserDialog.FileName;
                             currentDisplayName = browserDialog.FileName;
-                            rdoPstStore = rdoSession.Stores.AddPSTStore(txtFile.Text.Trim(), 1, browserDialog.FileName); //Adding PST file to store
+                            rdoSession.Stores.AddPSTStore(txtFile.Text.Trim(), 1, browserDialog.FileName); //Adding PST file to store
                             string strPath = "\\\\" + browserDialog.FileName;
                             rdoFolder = rdoSession.GetFolderFromPath(strPath);
                             // The root is kept so that each source file's top folder is added
@@ -411,10 +408,10 @@ namespace PSTConverterWizard
 
                         PersonalStorage sourceStorage = null;
                         string strFolder = string.Empty;
-                        int lastIndex_SourceFile = srcPstFiles[index].ToString().LastIndexOf('\\');
+                        int lastIndex_SourceFile = srcPstFiles[index].LastIndexOf('\\');
                         if (lastIndex_SourceFile != -1)
                         {
-                            strFolder = srcPstFiles[index].ToString().Substring(lastIndex_SourceFile + 1);
+                            strFolder = srcPstFiles[index].Substring(lastIndex_SourceFile + 1);
                             // The source file name minus its folder and its last four characters
                             // names the top folder or the file suffix. For example,
                             // "C:\in\arch.pst" gives "arch".
@@ -448,7 +445,7 @@ namespace PSTConverterWizard
                                 currentOutputPstPath = outputPstPath;
                                 outputDisplayName = strDisplayName;
                                 currentDisplayName = strDisplayName;
-                                rdoPstStore = rdoSession.Stores.AddPSTStore(strNewPst, 1, strDisplayName); //Adding PST file to store
+                                rdoSession.Stores.AddPSTStore(strNewPst, 1, strDisplayName); //Adding PST file to store
                                 string strPath = "\\\\" + strDisplayName;
                                 rdoFolder = rdoSession.GetFolderFromPath(strPath);
                             }
@@ -517,11 +514,11 @@ namespace PSTConverterWizard
 
                         // The current source path is kept for CheckPstSize, which needs it to name
                         // the top folder in a split file.
-                        currentSourcePath = srcPstFiles[index].ToString();
-                        sourceStorage = PersonalStorage.FromFile(srcPstFiles[index].ToString());
+                        currentSourcePath = srcPstFiles[index];
+                        sourceStorage = PersonalStorage.FromFile(srcPstFiles[index]);
                         try
                         {
-                            ReadFolderStructure(0, sourceStorage.RootFolder, sourceStorage, folderInfo_Write, "", srcPstFiles[index].ToString(), "", null, null, rdoFolder, rdoSession, null);
+                            ReadFolderStructure(0, sourceStorage.RootFolder, sourceStorage, folderInfo_Write, "", srcPstFiles[index], "", null, null, rdoFolder, rdoSession, null);
                         }
                         finally
                         {
@@ -542,7 +539,7 @@ namespace PSTConverterWizard
                         // The file is skipped: it is logged, and the run's end says that some
                         // items could not be converted.
                         itemsSkipped = true;
-                        WriteLogs("Skipped " + srcPstFiles[index].ToString() + ": " + Exe.Message);
+                        WriteLogs("Skipped " + srcPstFiles[index] + ": " + Exe.Message);
                     }
                 }
 
@@ -573,7 +570,7 @@ namespace PSTConverterWizard
                     int lastIndex_FileName = txtFile.Text.LastIndexOf('\\');
                     if (lastIndex_FileName != -1)
                     {
-                        PSTPath = txtFile.Text.Substring(0);
+                        PSTPath = txtFile.Text;
                         // This keeps the folder part of the output path, including its trailing
                         // backslash, so that Explorer can open it.
                         PSTPath = PSTPath.Remove(lastIndex_FileName + 1);

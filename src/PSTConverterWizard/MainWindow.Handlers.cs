@@ -289,8 +289,7 @@ namespace PSTConverterWizard
                 browserDialog.InitialDirectory = txtFile.Text;
                 browserMode = "outlook";
                 browserDialog.Filter = "PST Files|*.pst";
-                var formatdirc = DateTime.Now;
-                var time = formatdirc.ToString(@"dd-MM-yyyy");
+                var time = DateTime.Now.ToString(@"dd-MM-yyyy");
                 var name = @"\Backup_of_Outlook_Profile_" + time;
                 browserDialog.FileName = name;
                 txtFile.Text = txtFile.Text + @"\" + name + ".pst";
@@ -351,8 +350,7 @@ namespace PSTConverterWizard
                     txtSource.Visible = true;
                     lblSource.Visible = true;
                     btnSelectSource.Visible = true;
-                    var formatdir = DateTime.Now;
-                    var timenow = formatdir.ToString(@"dd-MM-yyyy");
+                    var timenow = DateTime.Now.ToString(@"dd-MM-yyyy");
                     txtFile.Text = timenow;
                     btnSourceBrowse.Enabled = false;
                     if (temptypeid == 27)
@@ -388,8 +386,7 @@ namespace PSTConverterWizard
                     txtFile.Text = Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                     browserDialog.InitialDirectory = txtFile.Text;
                     browserMode = "outlook";
-                    var formatdir = DateTime.Now;
-                    var timenow = formatdir.ToString(@"dd-MM-yyyy");
+                    var timenow = DateTime.Now.ToString(@"dd-MM-yyyy");
                     var backupName = @"\Backup_of_Outlook_Profile_" + timenow;
                     browserDialog.FileName = backupName;
                     browserDialog.Filter = "NSF Files|*.nsf";
@@ -478,8 +475,7 @@ namespace PSTConverterWizard
                         }
                         else
                         {
-                            var formatdir = DateTime.Now;
-                            var timenow = formatdir.ToString(@"dd-MM-yyyy");
+                            var timenow = DateTime.Now.ToString(@"dd-MM-yyyy");
                             var destination = Environment.GetFolderPath(System.Environment.SpecialFolder.Desktop);
                             if (temptypeid == 20)
                             {

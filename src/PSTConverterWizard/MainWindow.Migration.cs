@@ -60,12 +60,12 @@ namespace PSTConverterWizard
                                     if (stopRequested)
                                         break;
                                     string dstMbox = String.Empty;
-                                    int mboxIdx = srcPstFiles[i].ToString().LastIndexOf('\\');
+                                    int mboxIdx = srcPstFiles[i].LastIndexOf('\\');
                                     // Without a backslash in the path, dstMbox stays empty and the
                                     // target becomes the entered folder followed by "/".
                                     if (mboxIdx != -1)
                                     {
-                                        dstMbox = srcPstFiles[i].ToString().Substring(mboxIdx + 1);
+                                        dstMbox = srcPstFiles[i].Substring(mboxIdx + 1);
                                         // This assumes a four-character extension. For
                                         // "C:\mail\archive.pst" the name is "archive.pst", which
                                         // becomes "archive". A file name shorter than four
@@ -73,8 +73,7 @@ namespace PSTConverterWizard
                                         // the message and ends the whole run.
                                         dstMbox = dstMbox.Substring(0, dstMbox.Length - 4); // remove .pst
                                     }
-                                    string sDestination = txtFile.Text.ToString();
-                                    String name = String.Empty;
+                                    string sDestination = txtFile.Text;
                                     try
                                     {
                                         sDestination = sDestination + "/" + dstMbox;
@@ -86,7 +85,7 @@ namespace PSTConverterWizard
                                         uConnected = imap.CreateMailbox(sDestination);
                                         if (uConnected == false)
                                         {
-                                            sDestination = txtFile.Text.ToString();
+                                            sDestination = txtFile.Text;
                                             uConnected = imap.CreateMailbox(sDestination);
                                             if (uConnected == true)
                                             {
@@ -110,13 +109,13 @@ namespace PSTConverterWizard
                                         // runs, so they refer to the current session and file
                                         // while the folder tree is copied.
                                         chilkatSession = imap;
-                                        currentSourcePath = srcPstFiles[i].ToString();
+                                        currentSourcePath = srcPstFiles[i];
                                         try
                                         {
-                                            pst = PersonalStorage.FromFile(srcPstFiles[i].ToString());
+                                            pst = PersonalStorage.FromFile(srcPstFiles[i]);
 
                                             ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
-                                                  srcPstFiles[i].ToString(),String.Empty, targetExchangeFolder, null,null,null, imap);
+                                                  srcPstFiles[i],String.Empty, targetExchangeFolder, null,null,null, imap);
                                         }
                                         finally
                                         {
@@ -125,8 +124,7 @@ namespace PSTConverterWizard
                                             if (pst != null)
                                                 pst.Dispose();
                                             try {
-                                                bool success;
-                                                success = imap.Disconnect();
+                                                imap.Disconnect();
                                             }
                                             catch { }
                                         }
@@ -144,19 +142,17 @@ namespace PSTConverterWizard
                                         // run.
                                         if (temptypeid == 24 || temptypeid == 25)
                                         {
-                                            DialogResult result;
-                                            result = MessageBox.Show(messageCaption + " was unable to create '" + txtFile.Text.ToString() + "'",
+                                            MessageBox.Show(messageCaption + " was unable to create '" + txtFile.Text + "'",
                                                 messageCaption, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
                                         }
                                         else if (temptypeid == 26)
                                         {
-                                            DialogResult result;
-                                            result = MessageBox.Show(messageCaption + " was unable to create '" + txtFile.Text.ToString() + "'",
+                                            MessageBox.Show(messageCaption + " was unable to create '" + txtFile.Text + "'",
                                                 messageCaption, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
                                         }
                                         else if (temptypeid == 27)
                                         {
-                                            MessageBox.Show(messageCaption + " was unable to create '" + txtFile.Text.ToString() + "'",
+                                            MessageBox.Show(messageCaption + " was unable to create '" + txtFile.Text + "'",
                                                 messageCaption, buttons, System.Windows.Forms.MessageBoxIcon.Warning);
                                         }
                                         EndMigrationMethod();
@@ -186,14 +182,13 @@ namespace PSTConverterWizard
                             if (stopRequested)
                                 break;
                             string dstMbox = String.Empty;
-                            int mboxIdx = srcPstFiles[i].ToString().LastIndexOf('\\');
+                            int mboxIdx = srcPstFiles[i].LastIndexOf('\\');
                             if (mboxIdx != -1)
                             {
-                                dstMbox = srcPstFiles[i].ToString().Substring(mboxIdx + 1);
+                                dstMbox = srcPstFiles[i].Substring(mboxIdx + 1);
                                 dstMbox = dstMbox.Substring(0, dstMbox.Length - 4); // remove .pst
                             }
-                            string sDestination = txtFile.Text.ToString();
-                            String name = String.Empty;
+                            string sDestination = txtFile.Text;
                             try
                             {
                                 if (destinationFolderChanged == true)
@@ -214,13 +209,13 @@ namespace PSTConverterWizard
                                 throw;
                             }
                             imapSession = client;
-                            currentSourcePath = srcPstFiles[i].ToString();
+                            currentSourcePath = srcPstFiles[i];
                             try
                             {
-                                pst = PersonalStorage.FromFile(srcPstFiles[i].ToString());
+                                pst = PersonalStorage.FromFile(srcPstFiles[i]);
 
                                 ReadFolderStructure(21, pst.RootFolder, pst, null, sDestination,
-                                          srcPstFiles[i].ToString(), String.Empty, targetExchangeFolder, client, null,null,null);
+                                          srcPstFiles[i], String.Empty, targetExchangeFolder, client, null,null,null);
                             }
                             finally
                             {
@@ -230,7 +225,7 @@ namespace PSTConverterWizard
                                     pst.Dispose();
                                 try
                                 {
-                                    ((Aspose.Email.Clients.CredentialsByHostClient)client).Dispose();
+                                    client.Dispose();
                                 }
                                 catch { }
                             }
@@ -271,13 +266,13 @@ namespace PSTConverterWizard
                         finishedMessage +=
                             "Office 365 Mailbox: " + resultMailBox;
                     EndMigrationMethod();
-                    DialogResult result = MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
+                    MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
                     // This second notice appears only after the completion message, and only when
                     // this flag was set during the copy.
                     if (itemsSkipped == true)
                     {
                         finishedMessage = "Some items where already uploaded.";
-                        DialogResult result1 = MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
+                        MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
                     }
                 }
                 else
@@ -320,10 +315,10 @@ namespace PSTConverterWizard
                             break;
                         PersonalStorage pst = null;
                         string sourceName = String.Empty;
-                        int nameIndex = srcPstFiles[i].ToString().LastIndexOf('\\');
+                        int nameIndex = srcPstFiles[i].LastIndexOf('\\');
                         if (nameIndex != -1)
                         {
-                            sourceName = srcPstFiles[i].ToString().Substring(nameIndex + 1);
+                            sourceName = srcPstFiles[i].Substring(nameIndex + 1);
                             // This stores the full file name, extension included, before the
                             // extension is stripped on the next line.
                             currentSourceFileName = sourceName;
@@ -331,26 +326,25 @@ namespace PSTConverterWizard
                             // "archive.pst" it gives "archive".
                             sourceName = sourceName.Substring(0, sourceName.Length - 4); // remove .pst
                         }
-                        string sDestination = txtFile.Text.ToString() + "/" + sourceName;
+                        string sDestination = txtFile.Text + "/" + sourceName;
                         currentExchangeFolderName = sDestination;
-                        Aspose.Email.Clients.Exchange.WebService.IEWSClient iClient = Client;
 
                         String rootUri = this.mailboxInfo.RootUri;
                         // When checked, items go into the mailbox root itself. Otherwise a folder
                         // named after the file is created under the root for each file.
                         if (chxMailboxRoot.Checked)
-                            targetExchangeFolder = iClient.GetFolderInfo(rootUri);
+                            targetExchangeFolder = Client.GetFolderInfo(rootUri);
                         else
-                            targetExchangeFolder = iClient.CreateFolder(rootUri, sDestination);
+                            targetExchangeFolder = Client.CreateFolder(rootUri, sDestination);
 
-                        currentSourcePath = srcPstFiles[i].ToString();
-                        pst = PersonalStorage.FromFile(srcPstFiles[i].ToString());
+                        currentSourcePath = srcPstFiles[i];
+                        pst = PersonalStorage.FromFile(srcPstFiles[i]);
                         try
                         {
                             // The IMAP clients are passed as null here. The target is given only by
                             // the folder info chosen above.
                             ReadFolderStructure(11, pst.RootFolder, pst, null, String.Empty,
-                                  srcPstFiles[i].ToString(), String.Empty, this.targetExchangeFolder, null, null, null, null);
+                                  srcPstFiles[i], String.Empty, this.targetExchangeFolder, null, null, null, null);
                         }
                         finally
                         {
@@ -389,7 +383,7 @@ namespace PSTConverterWizard
                     if (itemsSkipped == true)
                     {
                         finishedMessage = "Some items where already uploaded.";
-                        DialogResult result1 = MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
+                        MainWindow.TopMostMessageBox.Show(finishedMessage, messageCaption);
                     }
                 }
                 else

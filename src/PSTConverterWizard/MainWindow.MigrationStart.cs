@@ -26,27 +26,23 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		catch{
 		System.Windows.Forms.MessageBox.Show("Chilkart IMAP not recognizing blank mail check", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Error);return;}
 		
-		string destinationFolder = txtFile.Text;
-		
 		try{
 		
 		LoadProxySettings(-1);
 		
-		string O365DefaultServer = "";
-		
 		// Modes 24 and 25 connect to imap.gmail.com and mode 26 to imap.mail.me.com, all on port
-		// 993 over SSL. The office365 host is used only as a suffix for login names.
-		if (temptypeid == 24||temptypeid == 25){O365DefaultServer = "outlook.office365.com";imapServer = "imap.gmail.com";imapPort = 993;}
+		// 993 over SSL.
+		if (temptypeid == 24||temptypeid == 25){imapServer = "imap.gmail.com";imapPort = 993;}
 		
-		else if (temptypeid == 26){O365DefaultServer = "outlook.office365.com";imapServer = "imap.mail.me.com";imapPort = 993;}
+		else if (temptypeid == 26){imapServer = "imap.mail.me.com";imapPort = 993;}
 		
 		else if (temptypeid == 27){if (txtServer.Text.Trim() == "" || txtPort.Text.Trim() == ""){message = "";if (txtServer.Text.Trim() == ""){message = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(14855);}else{message = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(14912);}
 		System.Windows.Forms.MessageBox.Show(message, messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);EndMigrationMethod();return;}
 		// Mode 27 takes its host and port from the form fields. TryParse leaves the port at 0 for
 		// non-numeric text, so a bad port shows up as a failed Connect, not as an exception here.
-		O365DefaultServer = "";imapServer = txtServer.Text;int.TryParse(txtPort.Text, out imapPort);}
+		imapServer = txtServer.Text;int.TryParse(txtPort.Text, out imapPort);}
 		
-		userName = txtUserName.Text;userPassword = txtPassword.Text;string username = userName;
+		userName = txtUserName.Text;userPassword = txtPassword.Text;
 		
 		// Ssl and Port must be set before Connect, because Connect uses them to open the session.
 		imap.Ssl = true;imap.Port = imapPort;success = imap.Connect(imapServer);
@@ -57,7 +53,7 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		// Connect alone still reaches the failure branch below. The session is closed straight
 		// away, whether the login passed or not, because this is only a credential check; the
 		// transfer runs later on its own thread.
-		if (success == true){success2 = imap.Login(username, userPassword);bool g = imap.Disconnect();}
+		if (success == true){success2 = imap.Login(userName, userPassword);imap.Disconnect();}
 
 		if (success == false||success2 == false){if (temptypeid == 24||temptypeid == 25){System.Windows.Forms.MessageBox.Show("Please check not to enter header 'tags' in these fields if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 
@@ -66,8 +62,7 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		else if (temptypeid == 27){System.Windows.Forms.MessageBox.Show("Please check not to enter 'app password'  and/or invalid server name if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 
 		EndMigrationMethod();return;}
-		
-		userName = username;}
+		}
 		
 		catch (Exception){if (temptypeid == 24||temptypeid == 25){System.Windows.Forms.MessageBox.Show("Please check not to enter header 'tags' in these fields if you did not intend.", messageCaption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);}
 
@@ -137,11 +132,11 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		
 		// The inbox lookup doubles as a login check. A failure throws into the handler that
 		// retries once.
-		imapClient.Timeout = 40000;imapClient.ConnectionTimeout = 40000;ImapFolderInfo inbox = imapClient.GetFolderInfo("INBOX");
+		imapClient.Timeout = 40000;imapClient.ConnectionTimeout = 40000;imapClient.GetFolderInfo("INBOX");
 
 		// The destination folder is created only when ExistFolder reports it missing. An existing
 		// folder is reused as is.
-		bool connect = imapClient.ExistFolder(destinationFolder);if (!connect){
+		if (!imapClient.ExistFolder(destinationFolder)){
 		try{imapClient.CreateFolder(destinationFolder);}
 		
 		catch{destinationFolder = "Migrated_" + destinationFolder;imapClient.CreateFolder(destinationFolder);
@@ -150,8 +145,8 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		// thread to use.
 		imapClient.Dispose();userName = username;}
 		
-		catch (Exception){try{destinationFolder = txtFile.Text;imapClient.Dispose();imapClient = new ImapClient(imapServer, imapPort, userName, userPassword);imapClient.Timeout = 15000;imapClient.ConnectionTimeout = 15000;ImapFolderInfo inbox = imapClient.GetFolderInfo("INBOX");bool connect = imapClient.ExistFolder(destinationFolder);
-		if (!connect){
+		catch (Exception){try{destinationFolder = txtFile.Text;imapClient.Dispose();imapClient = new ImapClient(imapServer, imapPort, userName, userPassword);imapClient.Timeout = 15000;imapClient.ConnectionTimeout = 15000;imapClient.GetFolderInfo("INBOX");
+		if (!imapClient.ExistFolder(destinationFolder)){
 		try{imapClient.CreateFolder(destinationFolder);}
 		catch{destinationFolder = "Migrated_" + destinationFolder;imapClient.CreateFolder(destinationFolder);
 		UpdateDestinationFolder(destinationFolder);destinationFolderChanged = true;}}
@@ -182,7 +177,7 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		if (migrationThread != null){btnStop.Text = A.cfc717a555b4602c010d346755f8b5522.c02e5d7ebf69e5c62e4ef9bbc1397264a(1874);btnMigrate.Enabled = false;txtUserName.Enabled = false;txtPassword.Enabled = false;txtServer.Enabled = false;txtPort.Enabled = false;}migrationThread.Start();}
 		
 		else{
-		MigrationStartDelegate x3 = new MigrationStartDelegate(MigrationStartMethod);object obj = this.Invoke(x3);}}
+		this.Invoke(new MigrationStartDelegate(MigrationStartMethod));}}
 
 		catch{EndMigrationMethod();}}
 		
@@ -199,14 +194,14 @@ using System;using System.ComponentModel;using System.Windows.Forms;using System
 		
 		private void GetPath(object sender, System.EventArgs e)
 		{
-		string stamp, path;DirectoryInfo info;
+		string stamp, path;
 		// The stamp uses a 12-hour clock with an AM/PM marker, for example
 		// "2024.03.05.PM.02.07.09", so folder names stay unique to the second. Mode 19 keeps the
 		// chosen folder as is. Other folder modes create a new timestamped subfolder under it.
-		if (temptypeid != 4 && temptypeid != 16){if (folderBrowserDialog.ShowDialog() == DialogResult.OK){DateTime oDate1 = DateTime.Now;stamp = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");path = folderBrowserDialog.SelectedPath;if (temptypeid != 19){path = path + "\\converted_file_" + stamp;info = Directory.CreateDirectory(path);}else{selectedFolderPath = path;}txtFile.Text = path;outputFolderPrefix = "\\converted_file_";}}else{if (temptypeid == 4){DateTime oDate1 = DateTime.Now;stamp = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");
+		if (temptypeid != 4 && temptypeid != 16){if (folderBrowserDialog.ShowDialog() == DialogResult.OK){stamp = DateTime.Now.ToString("yyyy.MM.dd.tt.hh.mm.ss");path = folderBrowserDialog.SelectedPath;if (temptypeid != 19){path = path + "\\converted_file_" + stamp;Directory.CreateDirectory(path);}else{selectedFolderPath = path;}txtFile.Text = path;outputFolderPrefix = "\\converted_file_";}}else{if (temptypeid == 4){stamp = DateTime.Now.ToString("yyyy.MM.dd.tt.hh.mm.ss");
 		// Mode 4 picks a single output file. The suggested name is put back after the dialog
 		// closes so the next pick starts from a fresh default.
-		string suggestedName = @"\converted_file_" + stamp;browserDialog.FileName = suggestedName;if (browserDialog.ShowDialog() == DialogResult.OK){txtFile.Text = browserDialog.FileName;browserDialog.FileName = suggestedName;outputFolderPrefix = "";}}else{if (temptypeid == 16){DateTime oDate1 = DateTime.Now;stamp = oDate1.ToString("yyyy.MM.dd.tt.hh.mm.ss");
+		string suggestedName = @"\converted_file_" + stamp;browserDialog.FileName = suggestedName;if (browserDialog.ShowDialog() == DialogResult.OK){txtFile.Text = browserDialog.FileName;browserDialog.FileName = suggestedName;outputFolderPrefix = "";}}else{if (temptypeid == 16){stamp = DateTime.Now.ToString("yyyy.MM.dd.tt.hh.mm.ss");
 		// Mode 16 limits the save dialog to .pst files.
 		string suggestedName = @"\converted_file_" + stamp;browserDialog.FileName = suggestedName;browserDialog.Filter = "Pst files (*.pst)|*.pst";if (browserDialog.ShowDialog() == DialogResult.OK){txtFile.Text = browserDialog.FileName;outputFolderPrefix = "";}}}}
 		}

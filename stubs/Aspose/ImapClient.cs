@@ -9,11 +9,6 @@ using MimeKit;
 
 namespace Aspose.Email.Clients
 {
-    public abstract class CredentialsByHostClient : IDisposable
-    {
-        public abstract void Dispose();
-    }
-
     /// <summary>The IMAP work both IMAP stand-ins share, over one MailKit session.</summary>
     internal static class ImapSession
     {
@@ -57,7 +52,7 @@ namespace Aspose.Email.Clients.Imap
     }
 
     /// <summary>Connects and logs in on first use, as the real client does.</summary>
-    public class ImapClient : CredentialsByHostClient
+    public class ImapClient : IDisposable
     {
         readonly string host, username, password;
         readonly int port;
@@ -123,7 +118,7 @@ namespace Aspose.Email.Clients.Imap
             return list;
         }
 
-        public override void Dispose()
+        public void Dispose()
         {
             if (session != null && session.IsConnected)
                 session.Disconnect(true);

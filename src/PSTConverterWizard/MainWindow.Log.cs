@@ -10,7 +10,7 @@ namespace PSTConverterWizard
 	/// </summary>
 	public partial class MainWindow : System.Windows.Forms.Form
 	{
-		#region Form Controls Declaration and Initialization
+		#region Logs
 
 		/// <summary> 
 		/// This method will records logs according to action performed.

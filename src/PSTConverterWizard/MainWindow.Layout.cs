@@ -117,7 +117,7 @@ namespace PSTConverterWizard
             chxSplit = Place(this, new CheckBox(), 490, 185, 180, "Split the output PST");
             cbSplit = Place(this, new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }, 680, 183, 100);
             cbSplit.Items.AddRange(new object[] { "2 GB", "5 GB", "10 GB" });
-            cbSplit.SelectedIndex = 0;
+            cbSplit.SelectedIndex = SPLIT_SIZE_2GB;
             lblOutputFormat = Place(this, new Label(), 490, 218, 100, "Output format");
             cvCardOption = Place(this, new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }, 600, 215, 180);
             cvCardOption.Items.Add("PST");

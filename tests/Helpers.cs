@@ -89,6 +89,10 @@ namespace Tests
 
         public void Dispose()
         {
+            // A box of the worker or the migration thread is closed, and the thread done, before the next
+            // test: under Mono a message loop left on another thread can take the next window's X events.
+            WaitFor(() => !Get<System.ComponentModel.BackgroundWorker>("MigrationWorker").IsBusy && !(Get<Thread>("migrationThread")?.IsAlive ?? false)
+                && !Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "MessageBoxForm"));
             closer.Dispose();
             Form.Dispose();
             Directory.Delete(Folder, true);

@@ -15,9 +15,7 @@ namespace Tests
                 foreach (string name in new[] { "conversionType", "txtFile", "lblDestination", "btnBrowse", "txtDirPath", "btnSourceBrowse", "lblConvTyp", "lblSource", "txtSource",
                     "btnSelectSource", "tvBox", "update", "chxExit", "chxFilter", "cccpepst", "panel1", "panelzip", "panelclone", "panelfilter", "lblOutputFormat", "cvCardOption",
                     "chxSplit", "cbSplit", "btnConvert", "btnredirect", "btnReset", "btnBackupOutlook", "btnHelp", "llByIxnodor", "txtUserName",
-                    "txtPassword", "txtServer", "txtPort", "chxChilkat",
-                    "chxMailboxRoot", "btnMigrate", "btnStop", "chxRedemption",
-                    "chxPstPerSource" })
+                    "txtPassword", "txtServer", "txtPort", "chxChilkat", "chxMailboxRoot", "btnMigrate", "btnStop", "chxRedemption", "chxPstPerSource" })
                     Assert.Same(w.Form, w.Get<Control>(name).FindForm());
                 Assert.Equal(28, w.Get<ComboBox>("conversionType").Items.Count);
                 Assert.Equal(w.Form.Text, w.Get("messageCaption"));
